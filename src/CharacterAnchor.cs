@@ -74,9 +74,8 @@ public class CharacterAnchor : BackBone
 		Fabric.EventManager.Instance.SetParameter("SFX_Jump", "JumpIntensity", 6f, null);
 		Fabric.EventManager.Instance.PostEvent("SFX_Jump", Fabric.EventAction.PlaySound);
 
-		// This is invoked without a null check, so at least one AnchorReleased subscriber must be
-		// registered before a release, PlayerDied included.
-		AnchorReleased();
+		if(AnchorReleased != null)
+			AnchorReleased();
 	}
 
 	public void changeDir()

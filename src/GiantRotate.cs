@@ -36,7 +36,7 @@ public class GiantRotate: MonoBehaviour {
 
     void LateUpdate() {
         // Snapping is skipped while the character is idle.
-        if( GetComponent<CharacterManager>().state != CharacterManager.STATE.idle ) {
+        if( GetComponent<CharacterManager>().state != CharacterManager.STATE.grounded ) {
             SnapToCollider( false );
         }
     }

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds inspector settings only; this class defines no behaviour of its own.
+/// The character entering the zone sends action, with this trigger, to the zone's own object and
+/// to the giant; with once it is sent the first time only.
 /// </summary>
 public class GiantTrigger : MonoBehaviour {
 	public string action;
@@ -15,4 +16,13 @@ public class GiantTrigger : MonoBehaviour {
 	public float returnTime;
 	
 	public bool once = false;
+	bool sent = false;
+
+	void OnTriggerEnter(Collider other) {
+		if (other.name == "Character" && !(once && sent)) {
+			sent = true;
+			SendMessage(action, this, SendMessageOptions.DontRequireReceiver);
+			if (GiantManager.manager) GiantManager.manager.SendMessage(action, this, SendMessageOptions.DontRequireReceiver);
+		}
+	}
 }

@@ -17,7 +17,7 @@ public class HintWallGrip1 : HintTriggerCharacterStateAware {
 			StartCoroutine(DelayShowHint());
 		}
 		
-		if(state == CharacterManager.STATE.ground) {
+		if(state == CharacterManager.STATE.grounded) {
 			if(m_hint == HintManager.Texts.TUTO_WALLGRIP_GROUNDED) {
 				return;
 			}

@@ -124,9 +124,8 @@ public class InputManager : BackBone
 					{
 						if (zone.Contains(testPosition))
 						{
-							// This yield only pauses one frame inside the loop and then processing
-							// continues for the same sampled input.
-							yield return null;
+							// A press inside an ignore zone is skipped: none of this frame's input is processed.
+							goto nextFrame;
 						}
 					}
 				}
@@ -320,6 +319,7 @@ public class InputManager : BackBone
 					justUp = false;
 				}
 			}				
+			nextFrame:
 			yield return null;
 		}
 	}

@@ -74,6 +74,10 @@ public class ScenarioManager : BackBone {
       }
       // With one life or fewer left, a death ends the game instead of respawning.
       if (nbLives > 1) {
+         nbLives--;
+         if (checkPointActiveID >= 0) {
+            setCheckpointHalo();
+         }
          StartCoroutine( RespawnCoroutine() );
       }
       else {

@@ -24,7 +24,7 @@ public class SwitchScene : MonoBehaviour
 
 	void OnGUI()
 	{
-		if (GameManager.manager.step == GameManager.GAME_STEP.IN_GAME)
+		if (GameManager.manager.step == GameManager.STEP.run)
 		{
 			// Ouvre la liste des scènes disponibles
 			if (GUI.Button(new Rect(Screen.width / 2 - buttonSizeW / 2.0f, 20, buttonSizeW, buttonSizeH), "Scenes"))

@@ -18,9 +18,7 @@ public class TestDeath : MonoBehaviour
 	{
 		if (other.name == "Character")
 		{
-			// Sent by name as a message, so ScenarioManager needs a method spelled exactly
-			// "NewChekpoint".
-			ScenarioManager.manager.SendMessage("NewChekpoint", checkpointID);
+			ScenarioManager.manager.SendMessage("reachCheckpoint", checkpointID);
 			this.gameObject.SetActive(false);
 		}
 	}

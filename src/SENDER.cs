@@ -1,0 +1,1 @@
+public enum SENDER { GARRIVO, RALTATO, OBTAVO }

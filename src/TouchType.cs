@@ -1,0 +1,1 @@
+public enum TouchType { TOUCH, LONG, DRAG, SWYPE, MOVE }
