@@ -16,10 +16,11 @@ public static partial class Scenes {
         Engine.RegisterScene("Level2", Level2);
     }
 
+    /// <summary>A new object under parent, at position in the parent's space.</summary>
     public static GameObject Make(string name, GameObject parent = null, Vector3 position = default(Vector3)) {
         GameObject go = new GameObject(name);
         if (parent != null) go.transform.parent = parent.transform;
-        go.transform.position = position;
+        go.transform.localPosition = position;
         return go;
     }
 
@@ -96,7 +97,8 @@ public static partial class Scenes {
         cam.AddComponent<CameraManager>();
 
         // The UI root holds HUDManager (kept across loads), the panels under "UI" and the black screen.
-        GameObject root = Make("UI Root");
+        GameObject root = Make("UI Root", null, new Vector3(0f, -10000f, 0f));
+        root.layer = 5;
         HUDManager hud = root.AddComponent<HUDManager>();
         hud.loaderMenu = new Texture2D(1, 1) { name = "loader_menu" };
         hud.loaderTutoriel = new Texture2D(1, 1) { name = "loader_tutoriel" };
@@ -166,7 +168,7 @@ public static partial class Scenes {
     }
 
     /// <summary>What every level holds: the start point with its portal, a camera point to look
-    /// at, ground, checkpoints with their collectibles and the end portal.</summary>
+    /// at, ground, checkpoints with their collectibles (at level points) and the end portal.</summary>
     public static GameObject LevelBase(string name) {
         GameObject level = Make(name);
         GameObject init = Make("CharacterInitPos", level, new Vector3(0f, 1.5f, 0f));
@@ -181,12 +183,12 @@ public static partial class Scenes {
     public static GameObject Checkpoint(GameObject level, int id, Vector3 position, params Vector3[] collectibles) {
         GameObject cp = Make("Checkpoint" + id, level, position);
         cp.tag = "Checkpoint";
-        GameObject trigger = Zone("Trigger", position, new Vector3(1f, 2f, 2f), cp);
+        GameObject trigger = Zone("Trigger", Vector3.zero, new Vector3(1f, 2f, 2f), cp);
         trigger.AddComponent<Checkpoint>().id = id;
-        Animation halo = Make<Animation>("Halo", cp, position);
+        Animation halo = Make<Animation>("Halo", cp);
         foreach (string clip in new[] { "checkpoint_01", "checkpoint_02", "checkpoint_03", "checkpoint_04" })
             halo.AddClip(new AnimationClip(clip, 1f), clip);
-        GameObject group = Make("Collectibles", cp, position);
+        GameObject group = Make("Collectibles", cp, -position);
         for (int i = 0; i < collectibles.Length; i++) {
             GameObject c = Zone("Collectible" + i, collectibles[i], new Vector3(0.6f, 0.6f, 2f), group);
             c.tag = "Collectibles";
