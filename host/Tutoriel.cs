@@ -1,11 +1,11 @@
 using UnityEngine;
 
 public static partial class Scenes {
-    /// <summary>The level "Tutoriel": ground, a checkpoint and the end portal.</summary>
+    /// <summary>The level "Tutoriel": x to the right, y up, the wall side at +z, the camera at -z.</summary>
     static void Tutoriel() {
         GameObject level = LevelBase("Tutoriel");
-        Box("Ground", new Vector3(0f, -0.5f, 0f), new Vector3(60f, 1f, 4f), "Ground", level);
-        Checkpoint(level, 0, new Vector3(5f, 1f, 0f), new Vector3(8f, 1f, 0f));
-        EndPortal(level, new Vector3(25f, 1f, 0f));
+        Box("Ground", new Vector3(-10f, -0.5f, 0f), new Vector3(100f, 1f, 4f), "Ground", level);
+        TutorielCourse(level);
+        DebugTools(level);
     }
 }

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public static partial class Scenes {
+    /// <summary>The debug tools a level holds.</summary>
+    static void DebugTools(GameObject level) {
+    }
+}
