@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -9,5 +10,91 @@ public class MenuTests : HostTest {
         Assert.True(Saw("[sound] M_MusicMenu PlaySound"));
         Assert.False(CharacterManager.manager.gameObject.activeSelf);
         Assert.Equal("Character", CharacterManager.manager.name);
+    }
+
+    [Fact]
+    public void MenuButtonsSwitchPanelsThroughTheBlackScreenAndMute() {
+        Play("click Credits", "wait 0.5");
+        Assert.EndsWith("[panel] Credits", host.Output.Last(l => l.StartsWith("[panel]")));
+        Play("click Back", "wait 0.5", "click Play", "wait 0.5");
+        Assert.EndsWith("[panel] LevelSelect", host.Output.Last(l => l.StartsWith("[panel]")));
+        Play("click Mute Button");
+        Assert.Equal(0f, AudioListener.volume);
+        Play("click Unmute Button");
+        Assert.Equal(1f, AudioListener.volume);
+        Play("click Back", "wait 0.5", "click Quit");
+        Assert.True(Engine.quitRequested);
+    }
+
+    [Fact]
+    public void AFadeWithNoChangeOfPanelKeepsThePanel() {
+        Play("click Play", "wait 0.5", "click Mute Button", "wait 0.5");
+        Assert.EndsWith("[panel] LevelSelect", host.Output.Last(l => l.StartsWith("[panel]")));
+    }
+
+    [Fact]
+    public void ALevelButtonLoadsThatLevelAndTapToStartPlaysIt() {
+        Play("click Play", "wait 0.5", "click Level1", "wait 0.1");
+        Assert.True(Saw("Loader/LoadingText: Heading to The Leg ..."));
+        Assert.Equal("loader_level1", HUDManager.manager.uiGO.transform.Find("Loader/Background").GetComponent<UITexture>().mainTexture.name);
+        Play("wait 0.5");
+        Assert.Equal("Level1", Application.loadedLevelName);
+        Assert.True(Saw("Loader/LoadingText: Tap to start"));
+        Play("click CliclToStart", "wait 0.1");
+        Assert.Equal(GameManager.STEP.run, GameManager.manager.step);
+        Assert.True(Saw("[panel] HUD") && Saw("CollectibleCounter/Label: 0") && Saw("Timer/Label: 00 : 00"));
+        Assert.True(Saw("[sound] M_MusicLevel_01 PlaySound"));
+        Assert.Equal(GameObject.Find("CharacterInitPos").transform.position, CharacterManager.manager.transform.position);
+        Assert.False(TimeManager.manager.ShouldCountInGame);
+        Play("wait 6");
+        Assert.True(TimeManager.manager.ShouldCountInGame);
+        Assert.True(InputManager.capture);
+    }
+
+    [Fact]
+    public void NextLevelGoesFromTheSelectedLevelToTheNext() {
+        Play("click Play", "wait 0.5", "click Next", "wait 0.5");
+        Assert.True(Saw("Heading to The Arm ..."));
+        Assert.Equal("Level2", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void PauseStopsTimeAndInputAndResumes() {
+        StartLevel("Tutoriel");
+        Play("key P");
+        Assert.EndsWith("[panel] HUD, Pause", host.Output.Last(l => l.StartsWith("[panel]")));
+        Assert.Equal(0f, Time.timeScale);
+        Assert.False(InputManager.capture);
+        float counted = TimeManager.manager.GamePlayTime;
+        Play("wait 1");
+        Assert.Equal(counted, TimeManager.manager.GamePlayTime);
+        Play("click Resume", "wait 1");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(InputManager.capture);
+        Assert.True(TimeManager.manager.GamePlayTime > counted + 0.9f);
+    }
+
+    [Fact]
+    public void KeysToggleCutsceneAndHudAndEndTheGame() {
+        StartLevel("Tutoriel");
+        Play("key C");
+        Assert.Equal(GameManager.STEP.cutscene, GameManager.manager.step);
+        Assert.False(TimeManager.manager.ShouldCountInGame);
+        Play("key C", "key H");
+        Assert.Equal(GameManager.STEP.run, GameManager.manager.step);
+        Assert.False(HUDManager.manager.uiGO.activeSelf);
+        Play("key H", "key E", "wait 0.5");
+        Assert.Equal(GameManager.STEP.gameEnd, GameManager.manager.step);
+        Assert.EndsWith("[panel] EndLevel", host.Output.Last(l => l.StartsWith("[panel]")));
+    }
+
+    [Fact]
+    public void TheHudTimerCountsPlayTimeEveryHalfSecond() {
+        StartLevel("Tutoriel");
+        Play("wait 2.5");
+        Assert.True(Saw("Timer/Label: 00 : 02"));
+        Assert.Equal("00 : 59", HUDManager.manager.formatTimer(59f));
+        Assert.Equal("02 : 05", HUDManager.manager.formatTimer(125f));
+        Assert.Equal("-- : --", HUDManager.manager.formatTimer(float.PositiveInfinity));
     }
 }

@@ -30,9 +30,10 @@ namespace UnityEngine {
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
         public static IEnumerable<string> SceneNames { get { return scenes.Keys; } }
 
-        /// <summary>Forgets every object, coroutine, scene and registered resource: a fresh engine.</summary>
+        /// <summary>Destroys every object, as quitting does, and forgets every coroutine, scene and
+        /// registered resource: a fresh engine.</summary>
         public static void Reset() {
-            foreach (GameObject g in objects.ToList()) g.destroyed = true;
+            foreach (GameObject g in Roots().ToList()) DestroyNow(g);
             objects.Clear(); coroutines.Clear(); invokes.Clear(); toDestroy.Clear(); deferred.Clear();
             scenes.Clear(); Resources.Clear();
             deferDepth = prefabDepth = 0; pendingScene = null; pendingAsync = null; fixedAccumulator = 0;
@@ -322,16 +323,20 @@ namespace UnityEngine {
             foreach (MonoBehaviour b in Running()) if (b.started && Live(b)) Call(b, "OnGUI", null, false);
             GUI.EndFrame();
             RunCoroutines("end");
-            foreach (var d in toDestroy.Where(d => d.Value <= Time.time).ToList()) { toDestroy.Remove(d); DestroyNow(d.Key); }
+            DestroyDue();
             if (pendingScene != null) {
                 string s = pendingScene; pendingScene = null;
                 LoadScene(s);
+                DestroyDue();
                 if (pendingAsync != null) { pendingAsync.progress = 1f; pendingAsync.isDone = true; pendingAsync = null; }
             } else if (pendingAsync != null && !pendingAsync.isDone) {
                 pendingAsync.progress = 0.9f; pendingScene = pendingAsync.scene;
             }
             Input.EndFrame();
             Time.frameCount++;
+        }
+        static void DestroyDue() {
+            foreach (var d in toDestroy.Where(d => d.Value <= Time.time).ToList()) { toDestroy.Remove(d); DestroyNow(d.Key); }
         }
         static void StartBehaviour(MonoBehaviour b) {
             object r = Invoke(b, "Start", null, false, out bool found);
