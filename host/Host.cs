@@ -111,7 +111,7 @@ public class Host {
     /// <summary>Prints where the character and the camera are.</summary>
     void Look() {
         CharacterManager c = CharacterManager.manager;
-        if (c) Print(string.Format("[look] character {0} at {1} velocity {2} zone {3}", c.state, c.transform.position, c.rigidbody.velocity, c.m_interactionZone) + " kin=" + c.rigidbody.isKinematic + " grav=" + c.rigidbody.useGravity + " col=" + c.collider.enabled);
+        if (c) Print(string.Format("[look] character {0} at {1} velocity {2} zone {3}", c.state, c.transform.position, c.rigidbody.velocity, c.m_interactionZone));
         if (Camera.main) Print("[look] camera at " + Camera.main.transform.position + " facing " + Camera.main.transform.forward);
     }
 
