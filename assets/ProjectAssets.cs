@@ -63,6 +63,7 @@ public static class ProjectAssets {
         CapsuleCollider capsule = c.AddComponent<CapsuleCollider>();
         capsule.radius = 0.5f;
         capsule.height = 2f;
+        c.AddComponent<MeshRenderer>();
 
         GameObject ezira = Child(c, "Ezira");
         ezira.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
@@ -84,14 +85,17 @@ public static class ProjectAssets {
         anim.m_ArrowToLookAt = tip.transform;
         c.AddComponent<CharacterAnchor>();
         c.AddComponent<CharacterWallGrip>();
-        c.AddComponent<CharacterWallJump>();
+        c.AddComponent<CharacterWallJump>().power = new Vector3(-5f, 8f, 0f); // away from the wall and up
         c.AddComponent<CharacterSlingShot>();
         c.AddComponent<CharacterDestruct>();
         c.AddComponent<CharacterBumper>();
-        c.AddComponent<CharacterHumanCanon>();
+        CharacterHumanCanon canon = c.AddComponent<CharacterHumanCanon>();
+        canon.power = 15f;
+        canon.speedOfRotation = 1f; // degrees a frame
         c.AddComponent<CharacterExoticGameplay>().enabled = false;
-        c.AddComponent<CharacterTyro>();
-        c.AddComponent<SplineWalker>().enabled = false;
+        c.AddComponent<CharacterTyro>().splineWalkSpeed = 6f;
+        SplineWalker walker = c.AddComponent<SplineWalker>();
+        walker.enabled = walker.SetOrientation = false; // the character keeps facing the wall on a zip line
         Grapnel grapnel = c.AddComponent<Grapnel>();
         grapnel.m_Hand = hand.transform;
         grapnel.m_NumberOfPrefabsToInstantiate = 4;

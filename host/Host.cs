@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -15,11 +16,15 @@ public class Host {
     public readonly List<string> Output = new List<string>();
     static readonly TextWriter console;
     static Host() { console = Console.Out; }
-    string panels = "", state = "";
+    string panels = "", state = "", gui = "", lives = "", save = "";
 
     public Host(string dataPath, bool videoBuild = false) {
         Console.SetOut(new LineWriter(this));
         Engine.Reset();
+        // A fresh game, as in a new process: the game's static events forget the last game's handlers.
+        foreach (Type t in typeof(GameManager).Assembly.GetTypes())
+            foreach (var e in t.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                t.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, null);
         Application.persistentDataPath = Path.GetFullPath(dataPath);
         Directory.CreateDirectory(Application.persistentDataPath);
         ProjectAssets.Register();
@@ -67,7 +72,7 @@ public class Host {
                 case "key": Key(w[1], FrameTime); break;
                 case "hold": Key(w[1], F(w[2])); break;
                 case "wait": Wait(F(w[1])); break;
-                case "look": Look(); break;
+                case "look": Look(rest); break;
                 default: throw new FormatException("unknown action");
             }
         } catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException) {
@@ -108,24 +113,51 @@ public class Host {
         Frames(1);
     }
 
-    /// <summary>Prints where the character and the camera are.</summary>
-    void Look() {
+    /// <summary>Prints where the character and the camera are, the sky and the audio timelines'
+    /// values; or where the named object is, where it faces and what holds it.</summary>
+    void Look(string name) {
+        if (name != "") {
+            GameObject g = GameObject.Find(name);
+            if (g == null) throw new ArgumentException("no object " + name);
+            Transform t = g.transform, by = t.parent;
+            Print("[look] " + name + " at " + t.position + " facing " + t.forward + " up " + t.up + (by && by.parent ? " held by " + by.name : ""));
+            return;
+        }
         CharacterManager c = CharacterManager.manager;
-        if (c) Print(string.Format("[look] character {0} at {1} velocity {2} zone {3}", c.state, c.transform.position, c.rigidbody.velocity, c.m_interactionZone));
+        if (c) Print(string.Format(CultureInfo.InvariantCulture, "[look] character {0} at {1} velocity {2} zone {3}{4}{5}", c.state, c.transform.position, c.rigidbody.velocity,
+            c.m_interactionZone, c.isBlown ? ", blown to " + c.idealDistToWall.ToString("0.0", CultureInfo.InvariantCulture) + " from the wall" : "", c.brokeLink ? ", link broken" : ""));
         if (Camera.main) Print("[look] camera at " + Camera.main.transform.position + " facing " + Camera.main.transform.forward);
+        Print("[look] sky " + (RenderSettings.skybox ? RenderSettings.skybox.name : "none") + string.Concat(UnityEngine.Object.FindObjectsOfType<Fabric.TimelineComponent.TimelineComponent>()
+            .SelectMany(t => t.parameters).Select(p => string.Format(CultureInfo.InvariantCulture, ", {0} {1:0.00}", p._name, p.GetValue()))));
     }
 
-    /// <summary>Prints the panels on screen and the character's state when they change.</summary>
+    /// <summary>Prints the panels on screen, the immediate-mode GUI, the players' save data and the
+    /// character's state when they change.</summary>
     void Watch() {
         GameObject ui = GameObject.Find("UI");
         string now = ui == null ? "" : string.Join(", ", ui.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
         if (now != panels) Print("[panel] " + ((panels = now) == "" ? "(none)" : now));
+        string g = string.Join(" | ", GUI.drawn);
+        if (g != gui) Print("[gui] " + ((gui = g) == "" ? "(none)" : g));
+        PlayersManager pm = PlayersManager.manager;
+        string d = pm && pm.isInit ? string.Join("; ", pm.players.Select(p => string.Format("{0}{1}: reached level {2}, collectibles taken {3} of {4}",
+            p.name, p.name == pm.currentPlayerName ? " (current)" : "", p.level, p.collectibles.Count(x => x.taken == 1), p.collectibles.Count))) : save;
+        if (d != save) Print("[save] " + ((save = d) == "" ? "no player" : d));
         CharacterManager c = CharacterManager.manager;
         string s = c ? c.state.ToString() : "";
         if (s != state && c) {
             Print(string.Format("[state] {0} -> {1} at {2} velocity {3}", state == "" ? "-" : state, s, c.transform.position, c.rigidbody.velocity));
         }
         state = s;
+        ScenarioManager sm = ScenarioManager.manager;
+        string l = sm && sm.checkPointActiveID >= 0 ? sm.lives + " at checkpoint " + sm.checkPointActiveID : "";
+        if (l != lives && (lives = l) != "") Print("[lives] " + l);
+    }
+
+    /// <summary>The player leaves: the game goes to the background, as on a phone.</summary>
+    public void Quit() {
+        Print("[host] the game goes to the background (OnApplicationPause)");
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>()) Engine.Message(t.gameObject, "OnApplicationPause", true);
     }
 
     public void Print(string line) { Console.WriteLine(line); }

@@ -18,6 +18,7 @@ public static class Program {
         TextReader input = file == null ? Console.In : new StreamReader(file);
         string line;
         while (!UnityEngine.Engine.quitRequested && (line = input.ReadLine()) != null) host.Do(line);
+        host.Quit();
         return 0;
     }
 }

@@ -110,6 +110,7 @@ public static partial class Scenes {
         TweenAlpha fade = black.AddComponent<TweenAlpha>();
         fade.eventReceiver = root;
         fade.callWhenFinished = "switchHUDActivePartEffective";
+        fade.enabled = false;
 
 
         GameObject lobby = Make("Lobby", ui);
@@ -183,12 +184,14 @@ public static partial class Scenes {
     public static GameObject Checkpoint(GameObject level, int id, Vector3 position, params Vector3[] collectibles) {
         GameObject cp = Make("Checkpoint" + id, level, position);
         cp.tag = "Checkpoint";
-        GameObject trigger = Zone("Trigger", Vector3.zero, new Vector3(1f, 2f, 2f), cp);
+        cp.transform.rotation = Quaternion.LookRotation(Vector3.back); // respawn and death camera on the camera side
+        GameObject trigger = Zone("Trigger", Vector3.zero, new Vector3(2f, 6f, 4f), cp);
         trigger.AddComponent<Checkpoint>().id = id;
         Animation halo = Make<Animation>("Halo", cp);
         foreach (string clip in new[] { "checkpoint_01", "checkpoint_02", "checkpoint_03", "checkpoint_04" })
             halo.AddClip(new AnimationClip(clip, 1f), clip);
-        GameObject group = Make("Collectibles", cp, -position);
+        GameObject group = Make("Collectibles", level);
+        group.transform.parent = cp.transform;
         for (int i = 0; i < collectibles.Length; i++) {
             GameObject c = Zone("Collectible" + i, collectibles[i], new Vector3(0.6f, 0.6f, 2f), group);
             c.tag = "Collectibles";

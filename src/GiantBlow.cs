@@ -27,6 +27,7 @@ public class GiantBlow: BackBone {
 
     public void stopBlowingMove() {
         myTriggerData = GetComponent<GiantTrigger>();
+        headPos = GameObject.Find( "Head Position" ).transform.position;
         stopPingPong( myTriggerData );
     }
 

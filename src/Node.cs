@@ -36,6 +36,11 @@ public class Node
 	private static SortedDictionary<ulong, Node> s_nodes = new SortedDictionary<ulong, Node>();
 
 	/// <summary>
+	/// Empties the list, so that a mesh computed again (a level played again) starts afresh
+	/// </summary>
+	public static void Clear() { s_nodes.Clear(); s_id = 0; }
+
+	/// <summary>
 	/// Constructor
 	/// </summary>
 	/// <param name="p_position">This node's position</param>

@@ -74,6 +74,7 @@ public class NodePath
 			// lengths 0, 3, 7.
 			m_length.Add(m_length[m_length.Count - 1] + Vector3.Distance(last, toAdd));
 			m_route.Add(p_nodeIndex);
+			m_currentIndex = p_nodeIndex;
 		}
 	}
 

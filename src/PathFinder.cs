@@ -29,6 +29,7 @@ public class PathFinder : MonoBehaviour
     public void ComputeMesh()
     {
         // init //
+        Node.Clear();
         m_triangles = new Dictionary<int, MeshTriangle>();
         m_points = new Dictionary<int, Node>();
         Dictionary<int, Vector3> vertices;
@@ -126,6 +127,9 @@ public class PathFinder : MonoBehaviour
         List<NodePath> l_routes = new List<NodePath>();
         l_routes.Add(new NodePath((UInt64)p_from, (UInt64)p_to));
         m_computing = true;
+        // The first step waits a frame: a search ending at once would start its listener's next
+        // search inside this one, and so on without end.
+        yield return null;
         
         while (m_computing)
         {
@@ -138,6 +142,14 @@ public class PathFinder : MonoBehaviour
             // Get smallest length path //
             NodePath l_path = l_routes[0];
             m_actualPath = l_path;
+
+            // If end path reach, stop
+            if (l_path.EndReached())
+            {
+                m_bestPath = l_path;
+                m_computing = false;
+                break;
+            }
 
             // If node has forks, create new routes from forks
             if (l_path.HasFork())
@@ -155,14 +167,6 @@ public class PathFinder : MonoBehaviour
 
             // Move to the next node // 
             l_path.MoveNext();
-
-            // If end path reach, stop
-            if (l_path.EndReached())
-            {
-                m_bestPath = l_path;
-                m_computing = false;
-                break;
-            }
 
             // Remove unenable and duplicate route in the list //
             l_routes.RemoveAll(x =>

@@ -109,6 +109,8 @@ public class PlayersManager : BackBone
 		// update all the levels timer
 		this.SetLevelBestTime(GameManager.manager.onGoingLevelName, TimeManager.manager.GamePlayTimeInSec);
 		this.UpdateCollectiblesTable();
+		this.UpdatePlayersTable();
+		changed = true;
 	}
 	#region players
 	

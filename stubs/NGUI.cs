@@ -56,8 +56,8 @@ public class UITooltip : MonoBehaviour {
     }
 }
 
-/// <summary>Fades the alpha of the widgets on its object over game time (it holds while paused),
-/// then sends callWhenFinished to eventReceiver.</summary>
+/// <summary>Fades the alpha of the widgets on its object over real time (it runs while paused),
+/// then sends callWhenFinished to eventReceiver. A fade to the alpha it already has does nothing.</summary>
 public class TweenAlpha : MonoBehaviour {
     public float from = 1f, to = 1f, duration = 1f;
     public GameObject eventReceiver;
@@ -78,13 +78,13 @@ public class TweenAlpha : MonoBehaviour {
         tw.to = alpha;
         tw.duration = duration;
         tw.elapsed = 0f;
-        tw.enabled = true;
-        if (duration <= 0f) tw.Finish();
+        tw.enabled = tw.from != alpha;
+        if (duration <= 0f && tw.enabled) tw.Finish();
         return tw;
     }
 
     void Update() {
-        elapsed += Time.deltaTime;
+        elapsed += Time.unscaledDeltaTime;
         if (elapsed >= duration) { Finish(); return; }
         value = Mathf.Lerp(from, to, elapsed / duration);
     }

@@ -72,6 +72,10 @@ public class MenuTests : HostTest {
         Assert.Equal(1f, Time.timeScale);
         Assert.True(InputManager.capture);
         Assert.True(TimeManager.manager.GamePlayTime > counted + 0.9f);
+        Play("click Pause Button", "wait 1");
+        Assert.EndsWith("[panel] HUD, Pause", host.Output.Last(l => l.StartsWith("[panel]")));
+        Play("click Menu", "wait 1", "click Play", "wait 0.5");
+        Assert.EndsWith("[panel] LevelSelect", host.Output.Last(l => l.StartsWith("[panel]")));
     }
 
     [Fact]

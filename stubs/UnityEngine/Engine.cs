@@ -312,14 +312,14 @@ namespace UnityEngine {
                 RunCoroutines("fixed");
                 Time.deltaTime = frameDelta;
             }
-            foreach (MonoBehaviour b in Running()) {
-                if (!b.started && Live(b)) { b.started = true; StartBehaviour(b); }
-            }
+            StartPending();
             foreach (MonoBehaviour b in Running()) if (b.started && Live(b)) Call(b, "Update", null, false);
             RunInvokes();
             RunCoroutines("update");
             Animation.Tick(Time.deltaTime);
+            StartPending(); // what woke during Update starts before its first LateUpdate
             foreach (MonoBehaviour b in Running()) if (b.started && Live(b)) Call(b, "LateUpdate", null, false);
+            Renderer.Cull();
             foreach (MonoBehaviour b in Running()) if (b.started && Live(b)) Call(b, "OnGUI", null, false);
             GUI.EndFrame();
             RunCoroutines("end");
@@ -337,6 +337,9 @@ namespace UnityEngine {
         }
         static void DestroyDue() {
             foreach (var d in toDestroy.Where(d => d.Value <= Time.time).ToList()) { toDestroy.Remove(d); DestroyNow(d.Key); }
+        }
+        static void StartPending() {
+            foreach (MonoBehaviour b in Running()) if (!b.started && Live(b)) { b.started = true; StartBehaviour(b); }
         }
         static void StartBehaviour(MonoBehaviour b) {
             object r = Invoke(b, "Start", null, false, out bool found);

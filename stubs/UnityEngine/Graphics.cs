@@ -305,7 +305,20 @@ namespace UnityEngine {
     public class Renderer : Component {
         public bool enabled = true;
         public Material[] sharedMaterials = new Material[0];
-        [NonSerialized] bool ownCopies;
+        [NonSerialized] bool ownCopies, seen;
+
+        /// <summary>Sends OnBecameVisible or OnBecameInvisible to a renderer's object when its position
+        /// enters the view of an enabled camera or leaves them all; Engine.Step calls it after LateUpdate.</summary>
+        internal static void Cull() {
+            Camera[] cams = Engine.FindAll<Camera>().Where(c => c.enabled).ToArray();
+            foreach (Renderer r in Engine.FindAll<Renderer>()) {
+                bool now = r.enabled && cams.Any(c => {
+                    Vector3 p = c.WorldToScreenPoint(r.transform.position);
+                    return p.z > c.nearClipPlane && p.z < c.farClipPlane && p.x >= 0f && p.x <= Screen.width && p.y >= 0f && p.y <= Screen.height;
+                });
+                if (now != r.seen) { r.seen = now; Engine.Message(r.gameObject, now ? "OnBecameVisible" : "OnBecameInvisible", null); }
+            }
+        }
 
         public Material sharedMaterial {
             get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }

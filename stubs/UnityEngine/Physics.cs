@@ -376,7 +376,7 @@ namespace UnityEngine {
     public static class Physics {
         public const int DefaultRaycastLayers = ~(1 << 2);
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
-        const float Skin = 0.01f;
+        const float Skin = 0.01f, Friction = 0.6f;
 
         struct Pair : IEquatable<Pair> {
             public readonly Collider a, b;
@@ -477,6 +477,7 @@ namespace UnityEngine {
             };
             float chunk = Mathf.Max(0.02f, 0.4f * size);
             Vector3 v = rb.velocity;
+            float stopped = 0f;
             for (int axis = 0; axis < 3; axis++) {
                 float d = v[axis] * dt;
                 if (d == 0f || float.IsNaN(d)) continue;
@@ -489,10 +490,14 @@ namespace UnityEngine {
                     float lo = 0f, hi = 1f;
                     for (int it = 0; it < 12; it++) { float mid = (lo + hi) * 0.5f; if (blockedAt(start + step * mid)) hi = mid; else lo = mid; }
                     tr.position = start + step * lo;
+                    stopped += Mathf.Abs(v[axis]);
                     v[axis] = 0f;
                     break;
                 }
             }
+            // Friction (the default material's 0.6): the speed stopped against a surface slows the motion along it.
+            float along = v.magnitude;
+            if (stopped > 0f && along > 0f) v *= Mathf.Max(0f, along - Friction * stopped) / along;
             rb.velocity = v;
         }
 
