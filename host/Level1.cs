@@ -62,18 +62,14 @@ public static partial class Scenes {
             if (i > 2) t.gameObject.AddComponent<GiantBlow>();
         }
 
-        // The blow cycle: the watch zone calls setBlowZone (which switches the blow zone off) and Watch;
-        // the cycle's timings are a GiantTrigger's; the blow zone pushes while it is on.
+        // The blow cycle that setBlowZone and Watch start (public calls): its timings are a GiantTrigger's,
+        // and the blow zone pushes while it is on.
         GiantTrigger cycle = GiantZone(level, "BlowCycle", 32f, head, false);
         cycle.betweenTime = 3f;
         GiantBlow blow = Zone("BlowZone", new Vector3(36f, 3f, -1.5f), new Vector3(8f, 6f, 6f), level).AddComponent<GiantBlow>();
         blow.blowForce = 2f;
         blow.breakDist = 4f;
-        GiantWatchZone watch = Zone("WatchZone", new Vector3(33f, 2f, 0f), new Vector3(2f, 4f, 4f), level).AddComponent<GiantWatchZone>();
-        watch.head = head;
-        watch.blowZone = blow.gameObject;
-        watch.cycle = cycle;
-        watch.watchPoint = Make("WatchPoint", level, new Vector3(36f, 8f, -8f)).transform;
+        Make("WatchPoint", level, new Vector3(36f, 8f, -8f));
 
         GiantHidder hide = Zone("HideZone", new Vector3(42f, 2f, 0f), new Vector3(2f, 4f, 4f), level).AddComponent<GiantHidder>();
         hide.hidePoint = Make("HidePoint", level, new Vector3(42f, 25f, 10f)).transform;
@@ -94,19 +90,5 @@ public static partial class Scenes {
         t.hitTime = t.returnTime = 1f;
         t.waitTime = t.betweenTime = 0.2f;
         return t;
-    }
-}
-
-/// <summary>Level1's level script: the character entering starts the giant's blow cycle through
-/// GiantManager's public calls (setBlowZone, then Watch), which nothing in the game's scripts calls.</summary>
-public class GiantWatchZone : MonoBehaviour {
-    public GameObject head, blowZone;
-    public GiantTrigger cycle;
-    public Transform watchPoint;
-
-    void OnTriggerEnter(Collider other) {
-        if (other.name != "Character") return;
-        GiantManager.manager.setBlowZone(head, blowZone, cycle);
-        GiantManager.manager.Watch(watchPoint);
     }
 }

@@ -88,8 +88,7 @@ public class Level1Tests : HostTest {
 
     [Fact]
     public void TheHidingZoneSendsTheHeadToItsHidePointABreakerBreaksTheLinkAndTheHandGrabs() {
-        At(33f);
-        Play("wait 0.5");
+        GiantManager.manager.setBlowZone(Head, GameObject.Find("BlowZone"), Find("BlowCycle").GetComponent<GiantTrigger>());
         At(42f);
         Play("wait 2.1");
         Near(Find("HidePoint").position, Head.transform.position);
