@@ -27,10 +27,10 @@ public static partial class Scenes {
         c.gameObject.AddComponent<AnimationWatch>();
     }
 
-    /// <summary>Turns the target on once the level plays: the Positioner looks the character up when it starts.</summary>
+    /// <summary>Turns the target on once the level plays with the character: the Positioner looks it up when it starts.</summary>
     class WhenPlaying : MonoBehaviour {
         public GameObject target;
-        void Update() { if (GameManager.manager.isPlaying) { target.SetActive(true); enabled = false; } }
+        void Update() { if (GameManager.manager.isPlaying && GameObject.Find("Character")) { target.SetActive(true); enabled = false; } }
     }
 
     /// <summary>Prints the clips its Animation plays whenever they change.</summary>

@@ -139,7 +139,6 @@ public class VideoCameraTests : HostTest {
     public void TheVideoBuildWalksTheCameraCurvesChain() {
         host = new Host(data, true).Boot();
         Play("click Play", "wait 0.5", "click Tutoriel", "wait 0.5");
-        GameObject.Find("DebugTools").SetActive(false); // they look the character up, which the video build never shows
         Play("click CliclToStart", "wait 1");
         Transform cam = Camera.main.transform;
         SplineWalker walker = cam.GetComponent<SplineWalker>();
