@@ -262,6 +262,7 @@ public class Scorpion : MonoBehaviour {
          transform.rotation = Quaternion.Slerp(transform.rotation, m_dummy.transform.rotation, Time.deltaTime * m_rotationSpeed);
          // Pulled toward a point m_posHeight above the ground hit.
          transform.position = Vector3.Lerp(transform.position, hitInfo.point + hitInfo.normal * m_posHeight, m_posFixSpeed * Time.deltaTime);
+         // Vector3.forward is taken in local space here.
          transform.Translate(Vector3.forward * m_speed * Time.deltaTime);
       }
       else {

@@ -132,6 +132,18 @@ public class MovesTests : HostTest {
         Transform cp = ScenarioManager.manager.listOfCheckpoint[0].transform;
         Assert.True(Vector3.Distance(cp.position + cp.forward * 20f, cam.position) < 0.3f); // the death cam's teleport
     }
+
+    [Fact]
+    public void StartExoticTurnsGravityOffAndTheTiltMovesTheCharacterAlongItsRight() {
+        StartLevel("Tutoriel");
+        CharacterManager c = CharacterManager.manager;
+        Vector3 at = c.transform.position;
+        c.GetComponent<CharacterExoticGameplay>().startExotic();
+        Input.acceleration = new Vector3(1f, 0f, 0f);
+        Play("wait 1");
+        Assert.Equal(Vector3.zero, Physics.gravity);
+        Assert.InRange(Vector3.Dot(c.transform.position - at, c.transform.right), 0.08f, 0.12f);
+    }
 }
 
 public class VideoCameraTests : HostTest {
