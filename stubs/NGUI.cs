@@ -7,7 +7,6 @@ using UnityEngine;
 /// <summary>Base of the drawn elements: a colour whose alpha the fades change.</summary>
 public class UIWidget : MonoBehaviour {
     [SerializeField] Color m_Color = Color.white;
-    public Color color { get { return m_Color; } set { m_Color = value; } }
     public float alpha { get { return m_Color.a; } set { m_Color.a = value; } }
 }
 
@@ -26,17 +25,13 @@ public class UILabel : UIWidget {
     static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
 }
 
-public class UISprite : UIWidget {
-    public string spriteName;
-}
+public class UISprite : UIWidget { }
 
 public class UITexture : UIWidget {
     public Texture mainTexture;
 }
 
-public class UIProgressBar : MonoBehaviour {
-    public float value;
-}
+public class UIProgressBar : MonoBehaviour { }
 
 /// <summary>The hint box: ShowText puts a text on its label, or hides it with null.</summary>
 public class UITooltip : MonoBehaviour {
@@ -70,7 +65,6 @@ public class TweenAlpha : MonoBehaviour {
         get { UIWidget w = GetComponent<UIWidget>(); return w ? w.alpha : ownAlpha; }
         set { ownAlpha = value; foreach (UIWidget w in GetComponents<UIWidget>()) w.alpha = value; }
     }
-    public float alpha { get { return value; } set { this.value = value; } }
 
     public static TweenAlpha Begin(GameObject go, float duration, float alpha) {
         TweenAlpha tw = go.GetComponent<TweenAlpha>() ?? go.AddComponent<TweenAlpha>();

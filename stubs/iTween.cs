@@ -27,7 +27,6 @@ public class iTween : MonoBehaviour {
 
     public static void MoveTo(GameObject target, Vector3 position, float time) { MoveTo(target, Hash("position", position, "time", time)); }
     public static void MoveTo(GameObject target, Hashtable args) { Launch(target, "move", args); }
-    public static void MoveBy(GameObject target, Vector3 amount, float time) { MoveBy(target, Hash("amount", amount, "time", time)); }
     public static void MoveBy(GameObject target, Hashtable args) { Launch(target, "moveby", args); }
     public static void ScaleTo(GameObject target, Vector3 scale, float time) { ScaleTo(target, Hash("scale", scale, "time", time)); }
     public static void ScaleTo(GameObject target, Hashtable args) { Launch(target, "scale", args); }
@@ -108,7 +107,7 @@ public class iTween : MonoBehaviour {
             case "move": transform.position = from + (to - from) * e; break;
             case "moveby":   // relative, in the object's own space, so other motion adds up
                 Vector3 now = to * e;
-                transform.Translate(now - applied, Space.Self);
+                transform.Translate(now - applied);
                 applied = now;
                 break;
             default: transform.localScale = from + (to - from) * e; break;

@@ -129,9 +129,7 @@ public class SQLiteQuery {
 
    /// <summary>index is 1-based, as the '?' placeholders are counted.</summary>
    public void BindAt(string value, int index) { Set(index, value); }
-   public void BindAt(double value, int index) { Set(index, value); }
    public void BindAt(int value, int index) { Set(index, value); }
-   public void BindAt(byte[] value, int index) { Set(index, value); }
 
    public bool Step() {
       if (done) return false;

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine {
-    public enum Space { World, Self }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Object {
@@ -27,15 +26,12 @@ namespace UnityEngine {
         public override bool Equals(object o) { return o is Object ob ? this == ob : (o == null && IsNull(this)); }
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
-        public int GetInstanceID() { return GetHashCode(); }
 
         public static Object Instantiate(Object original) { return Engine.Clone(original, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
             return Engine.Clone(original, position, rotation);
         }
         public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object obj) {
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
             if (go != null) go.transform.root.gameObject.keepOnLoad = true;
@@ -65,8 +61,6 @@ namespace UnityEngine {
         public bool activeInHierarchy {
             get { return activeFlag && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value) {
             if (value == activeFlag) return;
@@ -91,8 +85,7 @@ namespace UnityEngine {
         public Component AddComponent(string type) { return AddComponent(Engine.FindType(type)); }
         public Component AddComponent(Type type) {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { rc.m_Type0, rc.m_Type1 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             Component c = AddComponentInternal(type);
             if (activeInHierarchy && !isPrefab && Engine.deferDepth == 0) Engine.Wake(this);
             return c;
@@ -111,16 +104,11 @@ namespace UnityEngine {
             if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
         }
         public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null, options); }
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-            foreach (Transform t in transform.GetComponentsInChildren<Transform>()) t.gameObject.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
-        }
 
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
-        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
         public static GameObject Find(string name) {
             if (name.Contains("/")) {
@@ -148,22 +136,16 @@ namespace UnityEngine {
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
         public bool CompareTag(string t) { return owner.tag == t; }
 
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
         public Component GetComponent(string type) { return owner.GetComponent(type); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return transform.GetComponentsInChildren<T>(includeInactive); }
         public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessage(method, value, options); }
-        public void SendMessage(string method, SendMessageOptions options) { owner.SendMessage(method, null, options); }
-        public void BroadcastMessage(string method, object value = null) { owner.BroadcastMessage(method, value); }
 
         public Rigidbody rigidbody { get { return owner.rigidbody; } }
         public Collider collider { get { return owner.collider; } }
         public Animation animation { get { return owner.animation; } }
         public Renderer renderer { get { return owner.renderer; } }
-        public Camera camera { get { return owner.camera; } }
-        public ParticleSystem particleSystem { get { return owner.particleSystem; } }
     }
 
     public class Transform : Component, IEnumerable {
@@ -185,7 +167,6 @@ namespace UnityEngine {
             get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
             set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale {
             get { return m_Parent == null ? m_LocalScale : Mul(m_Parent.lossyScale, m_LocalScale); }
         }
@@ -201,7 +182,6 @@ namespace UnityEngine {
             Vector3 local = m_LocalPosition + m_LocalRotation * Mul(m_LocalScale, p);
             return m_Parent == null ? local : m_Parent.TransformPoint(local);
         }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 p) {
             Vector3 inParent = m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
             return Div(Quaternion.Inverse(m_LocalRotation) * (inParent - m_LocalPosition), m_LocalScale);
@@ -209,25 +189,15 @@ namespace UnityEngine {
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-        public void Translate(Vector3 v, Space relativeTo = Space.Self) { position += relativeTo == Space.Self ? TransformDirection(v) : v; }
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(new Vector3(x, y, z), relativeTo); }
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) {
-            if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
-            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
+        public void Translate(Vector3 v) { position += TransformDirection(v); }
+        public void Rotate(Vector3 eulers) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers); }
+        public void Rotate(Vector3 axis, float angle) { m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis); }
         public void RotateAround(Vector3 point, Vector3 axis, float angle) {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
             position = point + q * (position - point);
             rotation = q * rotation;
         }
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
             Vector3 dir = worldPosition - position;
@@ -246,8 +216,6 @@ namespace UnityEngine {
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int i) { return children[i]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-        public bool IsChildOf(Transform t) { return this == t || (m_Parent != null && m_Parent.IsChildOf(t)); }
-        public void DetachChildren() { foreach (Transform c in children.ToList()) c.parent = null; }
         public Transform Find(string path) {
             Transform cur = this;
             foreach (string part in path.Split('/')) {
@@ -258,7 +226,7 @@ namespace UnityEngine {
         }
         public Transform FindChild(string path) { return Find(path); }
 
-        public new T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
+        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
         public new T[] GetComponentsInChildren<T>(bool includeInactive = false) {
             var list = new List<T>();
             Collect(list, includeInactive);
@@ -299,13 +267,10 @@ namespace UnityEngine {
         internal float resumeAt;
         internal int lastFrame = -1;
         internal bool done;
-        internal IEnumerator routine;
     }
 
     public class MonoBehaviour : Behaviour {
         [NonSerialized] internal bool awoken, started;
-
-        public bool useGUILayout { get; set; }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
         public Coroutine StartCoroutine(string method, object value = null) {
@@ -313,18 +278,11 @@ namespace UnityEngine {
             if (!found) { Debug.LogError("Coroutine '" + method + "' couldn't be started!"); return null; }
             return r is IEnumerator e ? Engine.StartCoroutine(this, e, method) : null;
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
         public void StopCoroutine(string method) { Engine.StopCoroutines(this, c => c.method == method); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
         public void Invoke(string method, float time) { Engine.AddInvoke(this, method, time, -1f); }
         public void InvokeRepeating(string method, float time, float repeatRate) { Engine.AddInvoke(this, method, time, repeatRate); }
-        public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string method) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == method); }
-        public bool IsInvoking(string method) { return Engine.invokes.Any(i => i.owner == this && i.method == method); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -28,7 +28,6 @@ namespace UnityEngine {
         public static string loadedScene = "";
 
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
-        public static IEnumerable<string> SceneNames { get { return scenes.Keys; } }
 
         /// <summary>Destroys every object, as quitting does, and forgets every coroutine, scene and
         /// registered resource: a fresh engine.</summary>
@@ -150,7 +149,7 @@ namespace UnityEngine {
 
         // --- coroutines and invokes ---------------------------------------------------------------
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method) {
-            var c = new Coroutine { owner = owner, method = method, routine = routine };
+            var c = new Coroutine { owner = owner, method = method };
             c.stack.Push(routine);
             coroutines.Add(c);
             Advance(c);
@@ -355,7 +354,6 @@ namespace UnityEngine {
         internal string scene;
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public static class Time {
@@ -368,11 +366,7 @@ namespace UnityEngine {
         internal static void Reset() { deltaTime = time = realtimeSinceStartup = unscaledDeltaTime = timeSinceLevelLoad = 0; timeScale = 1; frameCount = 0; }
     }
 
-    public enum KeyCode {
-        None, Backspace, Tab, Return, Escape, Space, Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow, DownArrow, RightArrow, LeftArrow, F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12
-    }
+    public enum KeyCode { C, E, H, K, P, F1, F2, F3, F4, F5, F6, F7 }
 
     /// <summary>Input as the host feeds it: the mouse (touches come as the mouse) and keys.</summary>
     public static class Input {
@@ -380,14 +374,13 @@ namespace UnityEngine {
         public static Vector3 acceleration;
         public static bool multiTouchEnabled = true;
         static bool[] held = new bool[3], down = new bool[3], up = new bool[3];
-        static HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+        static HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
 
         public static bool GetMouseButton(int b) { return held[b]; }
         public static bool GetMouseButtonDown(int b) { return down[b]; }
         public static bool GetMouseButtonUp(int b) { return up[b]; }
         public static bool GetKey(KeyCode k) { return keysHeld.Contains(k); }
         public static bool GetKeyDown(KeyCode k) { return keysDown.Contains(k); }
-        public static bool GetKeyUp(KeyCode k) { return keysUp.Contains(k); }
 
         /// <summary>Host side: the state of a mouse button for the next frame.</summary>
         public static void SetMouseButton(int b, bool pressed) {
@@ -398,10 +391,10 @@ namespace UnityEngine {
         /// <summary>Host side: a key held down or let go for the next frame.</summary>
         public static void SetKey(KeyCode k, bool pressed) {
             if (pressed && keysHeld.Add(k)) keysDown.Add(k);
-            if (!pressed && keysHeld.Remove(k)) keysUp.Add(k);
+            if (!pressed) keysHeld.Remove(k);
         }
         internal static void EndFrame() {
-            down = new bool[3]; up = new bool[3]; keysDown.Clear(); keysUp.Clear();
+            down = new bool[3]; up = new bool[3]; keysDown.Clear();
         }
         internal static void Reset() { EndFrame(); held = new bool[3]; keysHeld.Clear(); mousePosition = Vector3.zero; acceleration = Vector3.zero; }
     }
@@ -437,22 +430,15 @@ namespace UnityEngine {
             if (o != null) o.name = o.name ?? path.Split('/').Last();
             return loaded[path] = o;
         }
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
     }
 
     public static class Debug {
         /// <summary>Where the log goes; the host may point it elsewhere.</summary>
         public static Action<string> sink = s => Console.WriteLine(s);
         public static void Log(object message) { sink("[log] " + message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { sink("[warning] " + message); }
         public static void LogError(object message) { sink("[error] " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void Break() { }
     }
 
     /// <summary>Preferences kept as key=value lines in a file under Application.persistentDataPath.</summary>
@@ -479,28 +465,19 @@ namespace UnityEngine {
         }
         internal static void Reset() { values = null; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Set(key, null); Values.Remove(key); }
         public static string GetString(string key, string def = "") { return Values.TryGetValue(key, out string v) ? v : def; }
         public static void SetString(string key, string v) { Set(key, v); }
         public static float GetFloat(string key, float def = 0f) {
             return Values.TryGetValue(key, out string v) ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : def;
         }
         public static void SetFloat(string key, float v) { Set(key, v.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-        public static int GetInt(string key, int def = 0) { return Values.TryGetValue(key, out string v) ? int.Parse(v) : def; }
-        public static void SetInt(string key, int v) { Set(key, v.ToString()); }
-        public static void Save() { }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
         public RequireComponent(Type t) { m_Type0 = t; }
-        public RequireComponent(Type t0, Type t1) { m_Type0 = t0; m_Type1 = t1; }
     }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string m) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 }

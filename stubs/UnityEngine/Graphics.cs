@@ -8,8 +8,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum AnimationBlendMode { Blend, Additive }
+    public enum WrapMode { Default = 0, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum AnimationBlendMode { Blend }
     public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
@@ -18,7 +18,6 @@ namespace UnityEngine {
     public class AnimationClip : Object {
         public float length = 1f;
         public WrapMode wrapMode;
-        public AnimationClip() { }
         public AnimationClip(string name, float length, WrapMode wrapMode = WrapMode.Default) {
             this.name = name; this.length = length; this.wrapMode = wrapMode;
         }
@@ -37,10 +36,6 @@ namespace UnityEngine {
 
         internal AnimationState(AnimationClip clip) { this.clip = clip; name = clip.name; wrapMode = clip.wrapMode; }
         public float length { get { return clip.length; } }
-        public float normalizedTime {
-            get { return length > 0 ? time / length : 0f; }
-            set { time = value * length; }
-        }
         internal void Stop() { enabled = false; time = 0f; weight = 0f; fadeTo = -1f; }
     }
 
@@ -113,8 +108,6 @@ namespace UnityEngine {
             else queued.Add(new KeyValuePair<string, float>(name, fadeLength));
             return s;
         }
-        public void Stop() { foreach (AnimationState s in States) s.Stop(); queued.Clear(); }
-        public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.Stop(); }
 
         void Advance(float dt) {
             if (!autoPlayed) {
@@ -150,24 +143,19 @@ namespace UnityEngine {
     }
 
     public struct AnimatorStateInfo {
-        readonly int hash; readonly float time, len;
-        internal AnimatorStateInfo(string name, float normalizedTime, float length) { hash = Animator.StringToHash(name); time = normalizedTime; len = length; }
+        readonly int hash; readonly float time;
+        internal AnimatorStateInfo(string name, float normalizedTime) { hash = Animator.StringToHash(name); time = normalizedTime; }
         public int nameHash { get { return hash; } }
         public float normalizedTime { get { return time; } }
-        public float length { get { return len; } }
-        public bool IsName(string name) { return Animator.StringToHash(name) == hash; }
     }
 
+    /// <summary>No transition runs: nameHash is 0.</summary>
     public struct AnimatorTransitionInfo {
-        readonly int hash; readonly float time;
-        internal AnimatorTransitionInfo(string name, float normalizedTime) { hash = name == null ? 0 : Animator.StringToHash(name); time = normalizedTime; }
-        public int nameHash { get { return hash; } }
-        public float normalizedTime { get { return time; } }
-        public bool IsName(string name) { return Animator.StringToHash(name) == hash; }
+        public int nameHash { get { return 0; } }
     }
 
     /// <summary>An animator without a state machine: parameters are a plain dictionary, the current
-    /// state ("Layer.State") changes by Play/CrossFade, called by the host or by its static rule.
+    /// state ("Layer.State") changes by Play, called by the host or by its static rule.
     /// A state lasts the length of the clip named after it, else 1 s.</summary>
     public class Animator : Behaviour {
         public string defaultState = "";
@@ -178,19 +166,15 @@ namespace UnityEngine {
         public static Action<Animator> rule;
         /// <summary>Parameter values (float, int or bool) by hash of their name.</summary>
         [NonSerialized] public Dictionary<int, object> parameters = new Dictionary<int, object>();
-        [NonSerialized] string state, next;
-        [NonSerialized] float stateTime, fadeTime, fadeTotal;
-        static readonly Dictionary<int, string> names = new Dictionary<int, string>();
+        [NonSerialized] string state;
+        [NonSerialized] float stateTime;
 
         /// <summary>A stable 32-bit FNV-1a hash of the name's UTF-8 bytes.</summary>
         public static int StringToHash(string name) {
             uint h = 2166136261;
             foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name ?? "")) { h ^= b; h *= 16777619; }
-            lock (names) names[(int)h] = name;
             return (int)h;
         }
-        /// <summary>Host side: the name a hash was made from, if known.</summary>
-        public static string NameOf(int hash) { lock (names) return names.TryGetValue(hash, out string n) ? n : hash.ToString(); }
 
         T Get<T>(int id) { return parameters.TryGetValue(id, out object v) ? (T)Convert.ChangeType(v, typeof(T)) : default(T); }
         public void SetFloat(int id, float value) { parameters[id] = value; }
@@ -200,7 +184,6 @@ namespace UnityEngine {
         public void SetBool(int id, bool value) { parameters[id] = value; }
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public bool GetBool(int id) { return Get<bool>(id); }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public void SetInteger(int id, int value) { parameters[id] = value; }
         public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
         public int GetInteger(int id) { return Get<int>(id); }
@@ -212,27 +195,15 @@ namespace UnityEngine {
             return c != null && c.length > 0 ? c.length : 1f;
         }
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) {
-            state = stateName; next = null; stateTime = normalizedTime * Length(stateName);
+            state = stateName; stateTime = normalizedTime * Length(stateName);
         }
-        /// <summary>Moves to a state over transitionDuration (a fraction of the current state's length),
-        /// during which the transition "From -> To" is reported.</summary>
-        public void CrossFade(string stateName, float transitionDuration, int layer = -1) {
-            fadeTotal = transitionDuration * Length(currentState);
-            if (fadeTotal <= 0f) { Play(stateName); return; }
-            next = stateName; fadeTime = 0f;
-        }
-        public bool IsInTransition(int layer) { return next != null; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) {
-            float len = Length(currentState);
-            return new AnimatorStateInfo(currentState, stateTime / len, len);
+            return new AnimatorStateInfo(currentState, stateTime / Length(currentState));
         }
-        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layer) {
-            return next == null ? new AnimatorTransitionInfo(null, 0f) : new AnimatorTransitionInfo(currentState + " -> " + next, fadeTime / fadeTotal);
-        }
+        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layer) { return new AnimatorTransitionInfo(); }
 
         internal void Advance(float dt) {
             stateTime += dt * speed;
-            if (next != null && (fadeTime += dt * speed) >= fadeTotal) Play(next, -1, fadeTime / Length(next));
             if (rule != null) {
                 try { rule(this); } catch (Exception e) { Engine.Report(e); }
             }
@@ -240,9 +211,8 @@ namespace UnityEngine {
     }
 
     public class ParticleSystem : Component {
-        public bool playOnAwake = true, loop = true, enableEmission = true;
-        public float duration = 5f, emissionRate = 10f;
-        public Color startColor = Color.white;
+        public bool playOnAwake = true, loop = true;
+        public float duration = 5f;
         [NonSerialized] public float time;
         [NonSerialized] bool playing, seen;
 
@@ -259,44 +229,30 @@ namespace UnityEngine {
     }
 
     public class Shader : Object {
-        public static Shader Find(string name) { return new Shader { name = name }; }
     }
 
-    /// <summary>Named colour, float and texture properties; color is "_Color", mainTexture "_MainTex".</summary>
+    /// <summary>Named colour properties; color is "_Color".</summary>
     public class Material : Object {
         public Shader shader;
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        Dictionary<string, float> floats = new Dictionary<string, float>();
-        Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public Material(Shader shader) { this.shader = shader; name = ""; colors["_Color"] = Color.white; }
         public Material(Material source) {
             if (source == null) throw new ArgumentNullException("source");
             name = source.name; shader = source.shader;
             colors = new Dictionary<string, Color>(source.colors);
-            floats = new Dictionary<string, float>(source.floats);
-            textures = new Dictionary<string, Texture>(source.textures);
         }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public void SetColor(string prop, Color c) { colors[prop] = c; }
         public Color GetColor(string prop) { return colors.TryGetValue(prop, out Color c) ? c : default(Color); }
-        public void SetFloat(string prop, float v) { floats[prop] = v; }
-        public float GetFloat(string prop) { return floats.TryGetValue(prop, out float v) ? v : 0f; }
-        public void SetTexture(string prop, Texture t) { textures[prop] = t; }
-        public Texture GetTexture(string prop) { return textures.TryGetValue(prop, out Texture t) ? t : null; }
-        public bool HasProperty(string prop) { return colors.ContainsKey(prop) || floats.ContainsKey(prop) || textures.ContainsKey(prop); }
     }
 
-    public class Texture : Object {
-        public int width, height;
-    }
+    public class Texture : Object { }
 
     /// <summary>A placeholder of one colour: every pixel is fill.</summary>
     public class Texture2D : Texture {
         public Color fill = Color.white;
-        public Texture2D(int width, int height) { this.width = width; this.height = height; name = ""; }
-        public Color GetPixel(int x, int y) { return fill; }
+        public Texture2D(int width, int height) { name = ""; }
         public Color GetPixelBilinear(float u, float v) { return fill; }
     }
 
@@ -364,9 +320,6 @@ namespace UnityEngine {
             Vector3 d = transform.rotation * Through(position);
             return new Ray(transform.position + d * nearClipPlane, d);
         }
-        public Vector3 ScreenToWorldPoint(Vector3 position) {
-            return transform.position + transform.rotation * (Through(position) * position.z);
-        }
         public Vector3 WorldToScreenPoint(Vector3 position) {
             Vector3 l = Quaternion.Inverse(transform.rotation) * (position - transform.position);
             float z = Mathf.Abs(l.z) < 1e-6f ? 1e-6f : l.z;
@@ -385,8 +338,6 @@ namespace UnityEngine {
     public static class Gizmos {
         public static Color color = Color.white;
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 
     public class GUIStyleState {
@@ -415,7 +366,6 @@ namespace UnityEngine {
             drawing.Add("Button: " + text);
             return clicks.Remove(text);
         }
-        public static string TextField(Rect position, string text) { return Field("TextField", text); }
         public static string TextField(Rect position, string text, GUIStyle style) { return Field("TextField", text); }
         public static string TextArea(Rect position, string text) { return Field("TextArea", text); }
         static string Field(string kind, string text) {
@@ -424,7 +374,6 @@ namespace UnityEngine {
             return text;
         }
         public static void Box(Rect position, string text) { drawing.Add("Box: " + text); }
-        public static void Label(Rect position, string text) { drawing.Add("Label: " + text); }
 
         internal static void EndFrame() {
             if (drawing.Count > 0) { clicks.Clear(); typed = null; }

@@ -8,7 +8,6 @@ namespace UnityEngine {
         public float x, y, z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
         public float this[int i] {
             get {
@@ -82,7 +81,6 @@ namespace UnityEngine {
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-        public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
 
         public override bool Equals(object other) {
             if (!(other is Vector3)) return false;
@@ -100,55 +98,17 @@ namespace UnityEngine {
 
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-        public float this[int i] {
-            get {
-                switch (i) {
-                    case 0: return x;
-                    case 1: return y;
-                    default: throw new System.IndexOutOfRangeException("Invalid Vector2 index");
-                }
-            }
-            set {
-                switch (i) {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    default: throw new System.IndexOutOfRangeException("Invalid Vector2 index");
-                }
-            }
-        }
-
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-        public static Vector2 one { get { return new Vector2(1f, 1f); } }
-        public static Vector2 up { get { return new Vector2(0f, 1f); } }
-        public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
         public float sqrMagnitude { get { return x * x + y * y; } }
         public float magnitude { get { return Mathf.Sqrt(sqrMagnitude); } }
-        public Vector2 normalized {
-            get {
-                float m = magnitude;
-                return m > 1e-5f ? this / m : zero;
-            }
-        }
-
-        public void Normalize() { this = normalized; }
 
         public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-        public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
-
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) {
-            t = Mathf.Clamp01(t);
-            return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
-        public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 1e-10f; }
-        public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
 
         public override bool Equals(object other) {
             if (!(other is Vector2)) return false;
@@ -303,10 +263,6 @@ namespace UnityEngine {
             return v + q.w * t + Vector3.Cross(u, t);
         }
 
-        // q and -q are the same rotation.
-        public static bool operator ==(Quaternion a, Quaternion b) { return Mathf.Abs(Dot(a, b)) > 0.999999f; }
-        public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-
         public override bool Equals(object other) {
             if (!(other is Quaternion)) return false;
             Quaternion o = (Quaternion)other;
@@ -321,13 +277,11 @@ namespace UnityEngine {
     public static class Mathf {
         public const float PI = (float)System.Math.PI;
         public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public const float Epsilon = float.Epsilon;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
 
         public static float Abs(float f) { return System.Math.Abs(f); }
-        public static int Abs(int i) { return System.Math.Abs(i); }
         public static float Sqrt(float f) { return (float)System.Math.Sqrt(f); }
         public static float Sin(float f) { return (float)System.Math.Sin(f); }
         public static float Cos(float f) { return (float)System.Math.Cos(f); }
@@ -335,17 +289,12 @@ namespace UnityEngine {
         public static float Atan2(float y, float x) { return (float)System.Math.Atan2(y, x); }
         public static float Pow(float f, float p) { return (float)System.Math.Pow(f, p); }
         public static float Floor(float f) { return (float)System.Math.Floor(f); }
-        public static int FloorToInt(float f) { return (int)System.Math.Floor(f); }
-        public static float Round(float f) { return (float)System.Math.Round(f); }
-        public static int RoundToInt(float f) { return (int)System.Math.Round(f); }
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
         public static float Min(float a, float b) { return a < b ? a : b; }
-        public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
 
         public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
-        public static int Clamp(int value, int min, int max) { return value < min ? min : (value > max ? max : value); }
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
@@ -356,11 +305,6 @@ namespace UnityEngine {
         }
 
         public static float Repeat(float t, float length) { return t - Floor(t / length) * length; }
-
-        public static float PingPong(float t, float length) {
-            t = Repeat(t, length * 2f);
-            return length - Abs(t - length);
-        }
 
         public static bool Approximately(float a, float b) {
             return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
@@ -374,23 +318,16 @@ namespace UnityEngine {
         public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
         public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
         public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-        public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
-        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
         public static Color Lerp(Color x, Color y, float t) {
             t = Mathf.Clamp01(t);
             return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
         }
 
-        public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
         public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
-        public static Color operator *(Color x, float d) { return new Color(x.r * d, x.g * d, x.b * d, x.a * d); }
-        public static Color operator *(float d, Color x) { return x * d; }
 
         public static bool operator ==(Color x, Color y) {
             Color d = x - y;
@@ -418,7 +355,6 @@ namespace UnityEngine {
         public float yMin { get { return y; } }
         public float xMax { get { return x + width; } }
         public float yMax { get { return y + height; } }
-        public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
 
         public bool Contains(Vector2 point) {
             return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
@@ -464,62 +400,11 @@ namespace UnityEngine {
             m_Center = min + m_Extents;
         }
 
-        public bool Contains(Vector3 p) {
-            Vector3 lo = min, hi = max;
-            return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
-        }
-
         public void Encapsulate(Vector3 p) {
             Vector3 lo = min, hi = max;
             SetMinMax(new Vector3(Mathf.Min(lo.x, p.x), Mathf.Min(lo.y, p.y), Mathf.Min(lo.z, p.z)),
                       new Vector3(Mathf.Max(hi.x, p.x), Mathf.Max(hi.y, p.y), Mathf.Max(hi.z, p.z)));
         }
-
-        public void Encapsulate(Bounds b) {
-            Encapsulate(b.min);
-            Encapsulate(b.max);
-        }
-
-        public bool Intersects(Bounds b) {
-            Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
-            return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-        }
-
-        public Vector3 ClosestPoint(Vector3 p) {
-            Vector3 lo = min, hi = max;
-            return new Vector3(Mathf.Clamp(p.x, lo.x, hi.x), Mathf.Clamp(p.y, lo.y, hi.y), Mathf.Clamp(p.z, lo.z, hi.z));
-        }
-
-        public float SqrDistance(Vector3 p) { return (ClosestPoint(p) - p).sqrMagnitude; }
-
-        public bool IntersectRay(Ray ray) {
-            float d;
-            return IntersectRay(ray, out d);
-        }
-
-        // Slab method; when the origin is inside, distance is the (negative) entry point behind it.
-        public bool IntersectRay(Ray ray, out float distance) {
-            Vector3 o = ray.origin, dir = ray.direction, lo = min, hi = max;
-            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-            distance = 0f;
-            for (int i = 0; i < 3; i++) {
-                if (Mathf.Abs(dir[i]) < 1e-12f) {
-                    if (o[i] < lo[i] || o[i] > hi[i]) return false;
-                } else {
-                    float t1 = (lo[i] - o[i]) / dir[i], t2 = (hi[i] - o[i]) / dir[i];
-                    if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
-                    tmin = Mathf.Max(tmin, t1);
-                    tmax = Mathf.Min(tmax, t2);
-                    if (tmin > tmax) return false;
-                }
-            }
-            if (tmax < 0f) return false;
-            distance = float.IsNegativeInfinity(tmin) ? 0f : tmin;
-            return true;
-        }
-
-        public static bool operator ==(Bounds a, Bounds b) { return a.m_Center == b.m_Center && a.m_Extents == b.m_Extents; }
-        public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
 
         public override bool Equals(object other) {
             if (!(other is Bounds)) return false;
@@ -533,7 +418,6 @@ namespace UnityEngine {
     public struct Keyframe {
         public float time, value, inTangent, outTangent;
 
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
         public Keyframe(float time, float value, float inTangent, float outTangent) {
             this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
         }
@@ -550,19 +434,6 @@ namespace UnityEngine {
                 m_Keys = new List<Keyframe>(value ?? new Keyframe[0]);
                 m_Keys.Sort((p, q) => p.time.CompareTo(q.time));
             }
-        }
-
-        public int length { get { return m_Keys.Count; } }
-        public Keyframe this[int index] { get { return m_Keys[index]; } }
-
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
-        public int AddKey(Keyframe key) {
-            int i = 0;
-            while (i < m_Keys.Count && m_Keys[i].time < key.time) i++;
-            if (i < m_Keys.Count && m_Keys[i].time == key.time) return -1;
-            m_Keys.Insert(i, key);
-            return i;
         }
 
         // Hermite interpolation between keys using their tangents; clamped outside the key range.
@@ -586,28 +457,15 @@ namespace UnityEngine {
             float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
         }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
     }
 
     public static class Random {
         private static System.Random s_Rng = new System.Random();
 
-        public static int seed { set { s_Rng = new System.Random(value); } }
-
         // Inclusive of both ends.
         public static float value { get { return (float)(s_Rng.Next(0, 1 << 24) / (double)((1 << 24) - 1)); } }
 
         public static float Range(float min, float max) { return min + (max - min) * value; }
-
-        // Max is exclusive; when min >= max the result lies in (max, min].
-        public static int Range(int min, int max) {
-            if (min < max) return s_Rng.Next(min, max);
-            if (min == max) return min;
-            return min - s_Rng.Next(0, min - max);
-        }
 
         public static Vector2 insideUnitCircle {
             get {

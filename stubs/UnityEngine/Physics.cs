@@ -6,18 +6,13 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
 
     public struct LayerMask {
         /// <summary>The 32 layer names; the project settings fill the user layers.</summary>
         public static string[] layerNames = new[] { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" }
             .Concat(Enumerable.Repeat("", 26)).ToArray();
-        int m_Mask;
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-        public static implicit operator int(LayerMask m) { return m.m_Mask; }
-        public static implicit operator LayerMask(int i) { return new LayerMask { m_Mask = i }; }
         public static int NameToLayer(string name) { return string.IsNullOrEmpty(name) ? -1 : Array.IndexOf(layerNames, name); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? layerNames[layer] ?? "" : ""; }
     }
 
     public struct RaycastHit {
@@ -32,29 +27,17 @@ namespace UnityEngine {
         }
     }
 
-    public struct ContactPoint {
-        public Vector3 point, normal;
-        public Collider thisCollider, otherCollider;
-    }
-
     public class Collision {
         public Collider collider { get; internal set; }
-        public ContactPoint[] contacts { get; internal set; }
-        public Vector3 relativeVelocity { get; internal set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-        public Transform transform { get { Rigidbody rb = rigidbody; return rb != null ? rb.transform : collider.transform; } }
     }
 
     public class Rigidbody : Component {
         public float mass = 1f, drag;
         public bool isKinematic, useGravity = true;
         [NonSerialized] public Vector3 velocity, angularVelocity;
-        [NonSerialized] internal Vector3 pendingAcceleration, stepVelocity;
+        [NonSerialized] internal Vector3 pendingAcceleration;
 
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        public void MovePosition(Vector3 p) { transform.position = p; }
         public void MoveRotation(Quaternion q) { transform.rotation = q; }
         public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
         public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) {
@@ -64,7 +47,6 @@ namespace UnityEngine {
                 case ForceMode.Force: pendingAcceleration += f / m; break;
                 case ForceMode.Acceleration: pendingAcceleration += f; break;
                 case ForceMode.Impulse: velocity += f / m; break;
-                default: velocity += f; break;
             }
         }
     }
@@ -215,7 +197,6 @@ namespace UnityEngine {
     public class Mesh : Object {
         Vector3[] m_Vertices = new Vector3[0];
         public int[] triangles = new int[0];
-        public Vector3[] normals;
         public Vector2[] uv;
         public Bounds bounds;
         public Vector3[] vertices { get { return m_Vertices; } set { m_Vertices = value ?? new Vector3[0]; RecalculateBounds(); } }
@@ -419,11 +400,10 @@ namespace UnityEngine {
             List<Rigidbody> owners = cols.Select(c => c.attachedRigidbody).ToList();
             List<Rigidbody> bodies = Engine.FindAll<Rigidbody>().ToList();
             foreach (Rigidbody rb in bodies) {
-                if (rb.isKinematic) { rb.pendingAcceleration = Vector3.zero; rb.stepVelocity = Vector3.zero; continue; }
+                if (rb.isKinematic) { rb.pendingAcceleration = Vector3.zero; continue; }
                 rb.velocity += ((rb.useGravity ? gravity : Vector3.zero) + rb.pendingAcceleration) * dt;
                 rb.velocity *= Mathf.Clamp01(1f - rb.drag * dt);
                 rb.pendingAcceleration = Vector3.zero;
-                rb.stepVelocity = rb.velocity;
                 Vector3 w = rb.angularVelocity;
                 if (w.sqrMagnitude > 0f) rb.transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * rb.transform.rotation;
                 Move(rb, cols, owners, dt);
@@ -517,20 +497,10 @@ namespace UnityEngine {
         /// <summary>Sends to the collider's object, and to its rigidbody's object when that is another one.</summary>
         static void Send(Collider self, Collider other, string message) {
             if (self == null || other == null || !self.gameObject.activeInHierarchy) return;
-            object arg = message.StartsWith("OnCollision") ? (object)MakeCollision(self, other) : other;
+            object arg = message.StartsWith("OnCollision") ? (object)new Collision { collider = other } : other;
             Engine.Message(self.gameObject, message, arg);
             Rigidbody rb = self.attachedRigidbody;
             if (rb != null && rb.gameObject != self.gameObject) Engine.Message(rb.gameObject, message, arg);
-        }
-
-        static Collision MakeCollision(Collider self, Collider other) {
-            Vector3 centre = self.bounds.center, point = other.bounds.ClosestPoint(centre), n = centre - point;
-            Rigidbody a = self.attachedRigidbody, b = other.attachedRigidbody;
-            return new Collision {
-                collider = other,
-                relativeVelocity = (a != null ? a.stepVelocity : Vector3.zero) - (b != null ? b.stepVelocity : Vector3.zero),
-                contacts = new[] { new ContactPoint { point = point, normal = n.sqrMagnitude > 1e-12f ? n.normalized : Vector3.up, thisCollider = self, otherCollider = other } }
-            };
         }
     }
 }
