@@ -37,7 +37,7 @@ public class MovesTests : HostTest {
         Assert.DoesNotContain("Down", seen);
         Assert.DoesNotContain("SingleTouch", seen);
         Play("key P", "tap 512 300", "swipe 600 300 500 300 0.1");
-        Assert.Empty(seen.Where(e => e != "Up"));
+        Assert.DoesNotContain(seen, e => e != "Up");
         Play("click Resume", "tap 512 300");
         Assert.Contains("SingleTouch", seen);
     }
