@@ -53,7 +53,7 @@ public class Host {
     }
 
     /// <summary>Runs one action: click NAME, gui TEXT, type TEXT, tap X Y, long X Y S, swipe X1 Y1 X2 Y2 S,
-    /// drag X1 Y1 X2 Y2 S, key K, hold K S, wait S. Screen points count from the bottom left.</summary>
+    /// drag X1 Y1 X2 Y2 S, key K, hold K S, wait S, look [NAME]. Screen points count from the bottom left.</summary>
     public void Do(string line) {
         string text = line.Trim();
         if (text.Length == 0 || text.StartsWith("#")) return;
