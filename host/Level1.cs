@@ -5,8 +5,7 @@ public static partial class Scenes {
     /// zones, blow cycle, hiding, hand, walk), the sky band and the wind, a cannon and a zip line.</summary>
     static void Level1() {
         GameObject level = LevelBase("Level1");
-        Box("Ground", new Vector3(35f, -0.5f, 0f), new Vector3(90f, 1f, 4f), "Ground", level);
-        Box("ScreenBottom", new Vector3(35f, -0.5f, 0f), new Vector3(90f, 1f, 4f), "ScreenBorder", level);
+        Floor("Ground", new Vector3(35f, -0.5f, 0f), new Vector3(90f, 1f, 4f), "Ground", level);
         Box("Leg", new Vector3(35f, 10f, 2f), new Vector3(90f, 20f, 1f), "RotatingMesh", level);
         Zone("Void", new Vector3(35f, -12f, 0f), new Vector3(120f, 4f, 60f), level).AddComponent<DeathCollider>();
         Checkpoint(level, 0, new Vector3(1f, 1f, 0f), new Vector3(4f, 1f, 0f));

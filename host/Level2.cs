@@ -55,15 +55,7 @@ public static partial class Scenes {
             boulder.AddComponent<Rigidbody>().isKinematic = true;
             boulder.AddComponent<SphereCollider>();
         }
-        rock.invisibleAnchor = Make("Anchor", level, new Vector3(21f, 15f, 0f));
-        rock.invisibleAnchor.layer = 9;
-        rock.invisibleAnchor.tag = "interactiveObject";
-        rock.invisibleAnchor.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-        CapsuleCollider grip = rock.invisibleAnchor.AddComponent<CapsuleCollider>();
-        grip.radius = 2f;
-        grip.isTrigger = true;
-        rock.invisibleAnchor.AddComponent<AnchorAnimator>();
-        Make("Ring", Make("GUI_rune_ancre", rock.invisibleAnchor));
+        rock.invisibleAnchor = Anchor(level, new Vector3(21f, 15f, 0f)).gameObject;
         rock.invisibleAnchor.SetActive(false);
         HintL2Anchor hint = Zone("HintL2Anchor", new Vector3(21.5f, 4f, 0f), new Vector3(5f, 2f, 4f), level).AddComponent<HintL2Anchor>();
         hint.m_hint = HintManager.Texts.L2_THROWME;
@@ -97,12 +89,6 @@ public static partial class Scenes {
         watch.rock = rock;
         watch.chaser = chaser.GetComponent<PathFinder>();
         watch.volcano = volcano;
-    }
-
-    /// <summary>A floor the character lands on: a box on its layer with the screen's edge along it.</summary>
-    static void Floor(string name, Vector3 position, Vector3 size, string layer, GameObject level) {
-        Box(name, position, size, layer, level);
-        Box(name + "Edge", position, size, "ScreenBorder", level);
     }
 
     /// <summary>A flat mesh of nx by nz square cells, two triangles each, centred in the XZ plane.</summary>

@@ -37,6 +37,26 @@ public static partial class Scenes {
         return go;
     }
 
+    /// <summary>A floor the character lands on: a box on its layer with the screen's edge along it.</summary>
+    static void Floor(string name, Vector3 position, Vector3 size, string layer, GameObject level) {
+        Box(name, position, size, layer, level);
+        Box(name + "Edge", position, size, "ScreenBorder", level);
+    }
+
+    /// <summary>An anchor the character grabs: "Anchor" on layer 9 tagged "interactiveObject", a trigger
+    /// capsule turned toward the wall (the swing turns in the wall's plane) and its marker.</summary>
+    public static AnchorAnimator Anchor(GameObject level, Vector3 position) {
+        GameObject anchor = Make("Anchor", level, position);
+        anchor.layer = 9;
+        anchor.tag = "interactiveObject";
+        anchor.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        CapsuleCollider grip = anchor.AddComponent<CapsuleCollider>();
+        grip.radius = 2f;
+        grip.isTrigger = true;
+        Make("Ring", Make("GUI_rune_ancre", anchor));
+        return anchor.AddComponent<AnchorAnimator>();
+    }
+
     /// <summary>A trigger zone with a box collider on the Ignore Raycast layer.</summary>
     public static GameObject Zone(string name, Vector3 position, Vector3 size, GameObject parent = null) {
         GameObject go = Make(name, parent, position);

@@ -6,24 +6,16 @@ public static partial class Scenes {
     /// a cutscene zone (and the video camera's curves); the course runs left of it.</summary>
     static void Tutoriel() {
         GameObject level = LevelBase("Tutoriel");
-        Box("Ground", new Vector3(-10f, -0.5f, 0f), new Vector3(100f, 1f, 4f), "Ground", level);
         // The screen's bottom edge lies along the ground: resting on it lands the character.
-        Box("ScreenBottom", new Vector3(-10f, -0.5f, 0f), new Vector3(100f, 1f, 4f), "ScreenBorder", level);
+        Floor("Ground", new Vector3(-10f, -0.5f, 0f), new Vector3(100f, 1f, 4f), "Ground", level);
         // The wall the character keeps 1.5 from (KeepCloseToWall); the wall-jump side rays never meet it.
         Box("Wall", new Vector3(6f, 7f, 2.1f), new Vector3(22f, 14f, 1f), "WallJumpMesh", level);
         Box("GripWall", new Vector3(6f, 6.5f, 1.5f), new Vector3(6f, 5f, 0.2f), "RotatingMesh", level)
             .renderer.sharedMaterial = (Material)Resources.Load("Materials/mat__zoneAggripTuto");
         Box("JumpWall", new Vector3(12.5f, 7.5f, 0f), new Vector3(1f, 9f, 3f), "WallJumpMesh", level);
-        GameObject anchor = Make("Anchor", level, new Vector3(-2f, 6f, 0f));
-        anchor.layer = 9;
-        anchor.tag = "interactiveObject";
-        anchor.transform.rotation = Quaternion.Euler(90f, 0f, 0f); // up toward the wall: the swing turns in the wall's plane
-        CapsuleCollider grip = anchor.AddComponent<CapsuleCollider>();
-        grip.radius = 2f;
-        grip.isTrigger = true;
-        anchor.AddComponent<AnchorAnimator>().floating = true;
-        Make("Ring", Make("GUI_rune_ancre", anchor));
-        Make("Prop", Make("Props", anchor));
+        AnchorAnimator anchor = Anchor(level, new Vector3(-2f, 6f, 0f));
+        anchor.floating = true;
+        Make("Prop", Make("Props", anchor.gameObject));
         CameraPoint(level, new Vector3(6f, 6f, 0f), new Vector3(8f, 8f, 4f), -20f, Vector2.zero);
         CameraPoint(level, new Vector3(-2f, 6f, 0f), new Vector3(6f, 6f, 4f), -22f, new Vector2(0f, 2f));
         Zone("Cutscene", new Vector3(16f, 1f, 0f), new Vector3(1f, 2f, 2f), level).AddComponent<TriggerCutscene>();
