@@ -382,6 +382,7 @@ public class PlayersManager : BackBone
 	}
 	void AddCollectibles(List<CollectibleSerialize> collectibles)
 	{
+		UpdatePlayersTable();
 		UpdateCollectiblesTable(this.currentPlayerCollectibles);
 		foreach(CollectibleSerialize col in collectibles)
 		{

@@ -37,6 +37,15 @@ public class SaveTests : HostTest {
     }
 
     [Fact]
+    public void ANewlyReachedLevelCountsItsScoreFromZero() {
+        StartLevel("Tutoriel");
+        TakeFirstCollectibleAndEnd();
+        Play("click Next", "wait 1", "click CliclToStart", "wait 7", "swipe 500 400 478 344 0.1", "wait 1.5", "key E", "wait 1");
+        Assert.Equal("1 / 1", host.Output.Last(l => l.Contains("EndCollectibleCounter/Label")).Split(": ", 2)[1]);
+        Assert.Equal(1, PM.players[0].currentScore);
+    }
+
+    [Fact]
     public void MultiplayerStartsWithNoDefaultPlayerAndAddedPlayersAreKept() {
         for (int run = 0; run < 2; run++) {
             host = new Host(Path.Combine(data, "multi"));
