@@ -5,7 +5,7 @@ using UnityEngine;
 public static partial class Scenes {
     /// <summary>The debug tools a level holds, right of the start: the Positioner (Pos0 the end portal,
     /// Pos1 the start, Pos2 the TestDeath zone, Pos3 the first collectible), SwitchScene, AnimTest
-    /// and CharacterAnimation on blank looping clips, and a TestDeath zone for checkpoint 0.</summary>
+    /// and CharacterAnimation on blank looping clips, and a TestDeath zone for checkpoint 1.</summary>
     static void DebugTools(GameObject level) {
         GameObject tools = Make("DebugTools", level);
         GameObject positioner = Make<Positioner>("Positioner", tools).gameObject;
@@ -15,7 +15,7 @@ public static partial class Scenes {
         Vector3[] at = { level.GetComponentInChildren<EndOfLevel>().transform.position, level.transform.Find("CharacterInitPos").position,
             deathZone, level.GetComponentInChildren<Collectible>().transform.position };
         for (int i = 0; i < at.Length; i++) Make("Pos" + i, positioner).transform.position = at[i];
-        Zone("TestDeath", deathZone, new Vector3(1f, 2f, 2f), tools).AddComponent<TestDeath>().checkpointID = 0;
+        Zone("TestDeath", deathZone, new Vector3(1f, 2f, 2f), tools).AddComponent<TestDeath>().checkpointID = 1;
         Make<SwitchScene>("SwitchScene", tools);
         Clips(Make<AnimTest>("AnimTest", tools), Enumerable.Range(1, 4).Select(i => "checkpoint_0" + i));
         Clips(Make<CharacterAnimation>("CharacterAnimation", tools), Enumerable.Range(1, 7).Select(i => "clip" + i));

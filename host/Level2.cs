@@ -15,7 +15,7 @@ public static partial class Scenes {
         Box("Wall", new Vector3(30f, 10f, 2f), new Vector3(80f, 24f, 1f), "WallJumpMesh", level);
         Box("Cliff", new Vector3(33f, 4.5f, -2f), new Vector3(2f, 9f, 8f), "ScorpionObstacle", level);
         Box("ScorpionArea", new Vector3(22f, -0.1f, -2f), new Vector3(20f, 0.2f, 8f), "ScorpionArea", level);
-        Checkpoint(level, 0, new Vector3(5f, 1f, 0f), new Vector3(8f, 1f, 0f));
+        Checkpoint(level, 0, new Vector3(1f, 1f, 0f), new Vector3(8f, 1f, 0f));
         Checkpoint(level, 1, new Vector3(36f, 11f, 0f));
         EndPortal(level, new Vector3(66f, 11f, 0f));
         Animation plant = Zone("CarnivorusPlant", new Vector3(10f, 1.5f, 0f), new Vector3(2f, 3f, 4f), level).AddComponent<Animation>();

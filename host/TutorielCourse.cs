@@ -6,7 +6,7 @@ public static partial class Scenes {
     /// that kill, a grip wall, the end portal and the void past the ground's end.</summary>
     static void TutorielCourse(GameObject level) {
         GameObject[] cps = {
-            Checkpoint(level, 0, new Vector3(-8f, 1f, 0f), new Vector3(-10f, 1f, 0f), new Vector3(-13f, 1f, 0f)),
+            Checkpoint(level, 0, new Vector3(1f, 1f, 0f), new Vector3(-10f, 1f, 0f), new Vector3(-13f, 1f, 0f)),
             Checkpoint(level, 1, new Vector3(-16f, 1f, 0f), new Vector3(-19f, 1.5f, 0f), new Vector3(-28f, 1f, 0f)),
             Checkpoint(level, 2, new Vector3(-32f, 1f, 0f), new Vector3(-45f, 1f, 0f)),
             Checkpoint(level, 3, new Vector3(-46f, 1f, 0f), new Vector3(-50f, 1.5f, 0f)),

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The Tutoriel's course (host/TutorielCourse.cs): a shallow sling left stops 16 further
-/// on, at checkpoints 1 to 3 (x -16, -32, -46); thorns at -21, the end portal at -55, the void past -60.</summary>
+/// on, at checkpoints 1 to 3 (x -16, -32, -46; checkpoint 0 is at the start); thorns at -21, the end portal at -55, the void past -60.</summary>
 public class CourseTests : HostTest {
     const string Sling = "swipe 500 400 620 356 0.1", Hop = "swipe 500 400 560 390 0.1";
 
@@ -53,7 +53,7 @@ public class CourseTests : HostTest {
 
     [Fact]
     public void NextCheckpointJumpsAheadAndEndsTheLevelAfterTheLast() {
-        for (int i = 0; i < 4; i++) {
+        for (int i = 1; i < 4; i++) {
             Play("key P", "click Next Checkpoint", "wait 1.5");
             Assert.Equal(i, Scenario.checkPointActiveID);
             Assert.Equal(Scenario.listOfCheckpoint[i].transform.position.x, Character.transform.position.x, 1);
@@ -78,7 +78,7 @@ public class CourseTests : HostTest {
 
     [Fact]
     public void TheEndPortalStopsTheTimerAndTheEndScreenShowsScoreTimeAndBest() {
-        for (int i = 0; i < 4; i++) Play("key P", "click Next Checkpoint", "wait 1.5");
+        for (int i = 0; i < 3; i++) Play("key P", "click Next Checkpoint", "wait 1.5");
         Play(Sling, "wait 0.8");
         Assert.False(TimeManager.manager.ShouldCountInGame);
         Assert.Equal(CharacterManager.STATE.transitionLevel, Character.state);

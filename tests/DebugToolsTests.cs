@@ -15,7 +15,7 @@ public class DebugToolsTests : HostTest {
         Assert.Equal(x, character.position.x, 2);
         Play("type Pos2", "gui GoTo", "wait 0.2");
         Assert.Equal(30f, character.position.x, 1);
-        Assert.Equal(0, ScenarioManager.manager.checkPointActiveID);
+        Assert.Equal(1, ScenarioManager.manager.checkPointActiveID);
 
         Play("key F1", "wait 0.5", "key F2", "wait 0.5", "key F7");
         Assert.True(State("AnimTest", "checkpoint_02").enabled);

@@ -11,7 +11,7 @@ public class Level2Tests : HostTest {
         C.transform.position = new Vector3(x, y, 0f);
         C.rigidbody.velocity = Vector3.zero;
     }
-    /// <summary>Starts Level2 with checkpoint 0 reached.</summary>
+    /// <summary>Starts Level2 (checkpoint 0 is reached at the start) with the character at x 5.</summary>
     void Level() {
         StartLevel("Level2");
         Put(5f, 1f);

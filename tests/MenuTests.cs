@@ -51,6 +51,18 @@ public class MenuTests : HostTest {
         Assert.True(InputManager.capture);
     }
 
+    [Theory]
+    [InlineData("Tutoriel")]
+    [InlineData("Level2")]
+    public void ADeathRightAfterTheStartRespawnsAtCheckpointZeroAtTheStart(string level) {
+        StartLevel(level);
+        Play("key K", "wait 3");
+        Assert.True(Saw("[lives] 2 at checkpoint 0"));
+        Assert.True(Vector3.Distance(new Vector3(1f, 1f, -1f), CharacterManager.manager.transform.position) < 0.2f);
+        Play("swipe 500 400 620 356 0.1", "wait 1");
+        Assert.True(CharacterManager.manager.transform.position.x < -3f); // slung left
+    }
+
     [Fact]
     public void NextLevelGoesFromTheSelectedLevelToTheNext() {
         Play("click Play", "wait 0.5", "click Next", "wait 0.5");

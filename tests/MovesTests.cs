@@ -127,7 +127,6 @@ public class MovesTests : HostTest {
         Assert.True(cam.position.z < -18f); // pulled back by the speed
         Play("wait 0.32", "tap 700 400", "wait 1.5");
         Assert.True(Vector3.Distance(C.transform.position + new Vector3(0f, 0f, -20f), cam.position) < 0.3f); // the point's zoom
-        ScenarioManager.manager.reachCheckpoint(0); // wherever the course puts it
         Play("key K", "wait 1.3");
         Transform cp = ScenarioManager.manager.listOfCheckpoint[0].transform;
         Assert.True(Vector3.Distance(cp.position + cp.forward * 20f, cam.position) < 0.3f); // the death cam's teleport
