@@ -52,7 +52,7 @@ public class CarnivorusPlantusAnimation : BackBone {
 			while(animation["Base"].weight < 1 && !shouldGoToAnim){
 				animation["Base"].weight += 1*Time.deltaTime; 
 				yield return null;
-				animation["Base"].weight = 1;
+				animation["Base"].weight = Mathf.Min(animation["Base"].weight, 1);
 			}
 		}
 		

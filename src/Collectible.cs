@@ -25,8 +25,12 @@ public class Collectible : MonoBehaviour
 	
 	private void OnTriggerEnter(Collider other)
 	{
-		// The collider is disabled first so one pickup cannot be counted twice; any collider
-		// triggers it, not only the character.
+		// Only the character picks it up. The collider is disabled first so one pickup cannot be
+		// counted twice.
+		if (other.name != "Character")
+		{
+			return;
+		}
 		collider.enabled = false;
 		StartCoroutine(PlayAnimAndDisapear());
 

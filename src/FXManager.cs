@@ -44,7 +44,9 @@ public class FXManager: BackBone {
         CharacterRayManager.LeaveInteractionZone += onExitIZ;
         // Stopping by name only works because these coroutines were started by name.
         StopCoroutine( "EnlightGrass" );
+        StopCoroutine( "PulseLightGrass" );
         StartCoroutine( "PulseLightGrass" );
+        m_DestructHasBeenDestroyed = false;
     }
 
     protected override void Menu() {
@@ -158,7 +160,7 @@ public class FXManager: BackBone {
 
     /// <summary>
     /// The flag stops the destruct zone events from restarting the pulse afterwards, leaving the
-    /// rock at full brightness.
+    /// rock at full brightness until the next level starts.
     /// </summary>
     public void OnDestructDestroyed() {
         StopCoroutine( "PulseRock" );

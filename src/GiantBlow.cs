@@ -73,7 +73,7 @@ public class GiantBlow: BackBone {
 
     void stopPingPong( GiantTrigger triggerData ) {
         endOfPingPong = true;
-        iTween.Stop( this.gameObject );
+        iTween.Stop( myTriggerData.hitObjectTransform.gameObject );
         iTween.MoveTo( myTriggerData.hitObjectTransform.gameObject, headPos, myTriggerData.returnTime );
     }
 
@@ -85,7 +85,7 @@ public class GiantBlow: BackBone {
     /// second: with 0.3 and 10 it passes breakDist after about 30 seconds from 1.
     /// </summary>
     void OnTriggerStay( Collider other ) {
-        if( CharacterManager.manager.state != CharacterManager.STATE.anchor
+        if( other.name == "Character" && CharacterManager.manager.state != CharacterManager.STATE.anchor
         && CharacterManager.manager.state != CharacterManager.STATE.hang ) {
             CharacterManager.manager.isBlown = true;
             CharacterManager.manager.idealDistToWall += blowForce * Time.deltaTime;
@@ -98,10 +98,12 @@ public class GiantBlow: BackBone {
     }
 
     /// <summary>
-    /// Any collider leaving resets the character's distance.
+    /// The character leaving resets its distance.
     /// </summary>
     void OnTriggerExit( Collider other ) {
-        CharacterManager.manager.isBlown = false;
-        CharacterManager.manager.idealDistToWall = originalDist;
+        if( other.name == "Character" ) {
+            CharacterManager.manager.isBlown = false;
+            CharacterManager.manager.idealDistToWall = originalDist;
+        }
     }
 }

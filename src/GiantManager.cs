@@ -216,8 +216,8 @@ public class GiantManager: BackBone {
         CancelInvoke( "Blow" );
         Invoke( "Blow", 1.5f );
         CancelInvoke( "stopBlow" );
-        // If betweenTime is below 1.5, stopBlow fires before Blow and the zone stays active until
-        // the next stop.
+        // If betweenTime is below 1.5, stopBlow fires first and cancels Blow, so that cycle does
+        // not blow.
         Invoke( "stopBlow", myTriggerData.betweenTime );
         iTween.MoveTo( headGO, iTween.Hash(
             "easetype", iTween.EaseType.easeInOutCubic,
@@ -242,13 +242,14 @@ public class GiantManager: BackBone {
         Fabric.EventManager.Instance.PostEvent( "SFX_GiantBlow", Fabric.EventAction.PlaySound );
     }
     public void stopBlow() {
+        CancelInvoke( "Blow" );
         GBA.switchState( GiantBlowAnim.STATE.idle );
         actualBlowZone.SetActive( false );
 
     }
 
     /// <summary>
-    /// Stops the attack cycle and moves the head to pos over 2 s; pending MoveIn is not cancelled.
+    /// Stops the attack cycle, pending MoveIn included, and moves the head to pos over 2 s.
     /// </summary>
     public void GoHide( Vector3 pos, bool breaker ) {
         if( breaker ) {
@@ -256,6 +257,7 @@ public class GiantManager: BackBone {
         }
         if( headGO ) {
             iTween.Stop( headGO );
+            CancelInvoke( "MoveIn" );
             CancelInvoke( "Blow" );
             CancelInvoke( "stopBlow" );
             stopBlow();

@@ -17,6 +17,8 @@ public class HintTrigger : MonoBehaviour {
 	
 	protected virtual void OnTriggerExit(Collider other) {
 		if(m_hideOnExit) {
+			// A hint still waiting for its delay is dropped too.
+			StopAllCoroutines();
 			HintManager.SetActiveHint(HintManager.Texts.NONE);
 		}
 		

@@ -71,7 +71,7 @@ public class Projectile : BackBone
              
             Vector3 nextPos = dest;
             distanceY += 7;
-            nextPos.y = dest.y - distanceY;
+            nextPos.y = initPos.y - distanceY;
 
             float duration = Random.value * 2f + 3f; 
 

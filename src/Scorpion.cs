@@ -273,6 +273,6 @@ public class Scorpion : MonoBehaviour {
    }
 
    void OnDestroy() {
-      ScenarioManager.manager.PlayerDied -= ResetScorpion;
+      ScenarioManager.manager.PlayerResurect -= ResetScorpion;
    }
 }

@@ -71,6 +71,20 @@ public class Level1Tests : HostTest {
     }
 
     [Fact]
+    public void ACycleReturningBeforeItsBlowLeavesTheZoneOffAndHidingThenCancelsTheNextMoveIn() {
+        GameObject zone = GameObject.Find("BlowZone");
+        GiantTrigger cycle = Find("BlowCycle").GetComponent<GiantTrigger>();
+        cycle.betweenTime = cycle.waitTime = 1f;
+        GiantManager.manager.setBlowZone(Head, zone, cycle);
+        GiantManager.manager.Watch(Find("WatchPoint"));
+        Play("wait 5.5"); // at the target from 3 s, back at the watch point at 5 s, next MoveIn due at 6 s
+        Assert.False(zone.activeSelf || Saw("[sound] SFX_GiantBlow"));
+        GiantManager.manager.GoHide(Find("HidePoint").position, false);
+        Play("wait 2.5");
+        Near(Find("HidePoint").position, Head.transform.position);
+    }
+
+    [Fact]
     public void PatrolCallsWalkPauseAndResumeTheHeadAlongItsSpline() {
         GiantManager.manager.StartPatrol(Head, Find("PatrolPath").GetComponent<CurvySpline>());
         Play("wait 2");

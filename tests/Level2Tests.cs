@@ -50,6 +50,20 @@ public class Level2Tests : HostTest {
     }
 
     [Fact]
+    public void AChasingScorpionOffItsAreaWalksBackTowardItsStart() {
+        Level();
+        Scorpion s = Find<Scorpion>();
+        Put(16f, 1f);
+        Play("wait 0.2");
+        Assert.Equal(Scorpion.State.FOLLOWING, s.m_state);
+        Put(1f, 1f);
+        s.transform.position = new Vector3(5f, 0.1f, 0f); // its area is x 12 to 32, its start x 30
+        s.transform.rotation = Quaternion.LookRotation(Vector3.right);
+        Play("wait 0.5");
+        Assert.True(s.transform.position.x > 6.5f && Mathf.Abs(s.transform.position.z) < 0.5f, s.transform.position.ToString());
+    }
+
+    [Fact]
     public void SlingsAndATapIntoTheRockHitItUntilItOpensWithBouldersEruptionAnchorAndNoMoreGlow() {
         Level();
         Destructible rock = Find<Destructible>();
@@ -124,8 +138,8 @@ public class Level2Tests : HostTest {
         Assert.True(Vector2.Distance(landed, e.target.position) <= 6.01f);
         Assert.True(e.projectiles.Count(x => x.gameObject.activeSelf) >= 4);
         Assert.True(Saw("[sound] SFX_BigStoneFall PlaySound"));
-        Play("wait 0.5");
-        Assert.True(p.transform.position.y < landed.y - 1f); // hops down
+        Play("wait 2.5");
+        Assert.InRange(p.transform.position.y, landed.y - 7f, landed.y - 1f); // hops down 7 in 3 to 5 s
         Put(66f, 11f); // the end portal
         Play("wait 0.1");
         Assert.False(e.killWithFire);
@@ -179,7 +193,9 @@ public class Level2Tests : HostTest {
         Play("click Resume");
         Assert.Equal(2f, plant["Anim"].speed);
         Put(5f, 1f);
-        Play("wait 0.2");
+        Play("wait 0.5");
+        Assert.InRange(plant["Base"].weight, 0.3f, 0.7f); // fades back at 1 a second
+        Play("wait 0.7");
         Assert.Equal(1f, plant["Base"].weight);
         CharacterRayManager rays = C.GetComponent<CharacterRayManager>();
         Assert.Equal("TEMP_tex_blank", rays.gripTexture.name);
