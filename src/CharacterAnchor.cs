@@ -115,9 +115,8 @@ public class CharacterAnchor : BackBone
 
 		while (!m_EndOfGrab)
 		{
-			// This yield only delays one frame; the rest of the loop body still runs in the same
-			// pass even while paused.
-			if (GameManager.manager.isPaused)
+			// While paused the swing waits here, frame after frame, until the game resumes.
+			while (GameManager.manager.isPaused)
 			{
 				yield return null;
 			}
@@ -192,8 +191,10 @@ public class CharacterAnchor : BackBone
 
 	void PlayerDied()
 	{
-		// The coroutine is stopped first, so its post-loop launch code never runs after a death.
+		// The coroutine is stopped first, so its post-loop launch code never runs after a death;
+		// the grabbed anchor is dropped here instead, and Die and ReSpawn see to the rigidbody.
 		StopCoroutine("anchorCR");
+		m_GrabGO = null;
 		hideArrow();
 		releaseAnchor(null);
 	}

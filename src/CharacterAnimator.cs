@@ -181,7 +181,7 @@ public class CharacterAnimator : BackBone
 			if( m_Animator.GetCurrentAnimatorStateInfo(0).nameHash != m_AnimHastableDictionnary[AnimationHash.A_G_ReverseSling] &&
 			    m_Animator.GetAnimatorTransitionInfo(0).nameHash != m_AnimHastableDictionnary[AnimationHash.T_G_Sling_TO_G_Reverse] && 
 			    m_Animator.GetAnimatorTransitionInfo(0).nameHash != m_AnimHastableDictionnary[AnimationHash.T_G_Reverse_TO_G_Sling] &&
-			    m_Animator.GetAnimatorTransitionInfo(0).nameHash != m_AnimHastableDictionnary[AnimationHash.A_G_Sling] )
+			    m_Animator.GetCurrentAnimatorStateInfo(0).nameHash != m_AnimHastableDictionnary[AnimationHash.A_G_Sling] )
 			{
 				isReversing = false;
 			}

@@ -81,7 +81,7 @@ public class CharacterHumanCanon : MonoBehaviour {
 		foreach(Renderer flecheRenderer in rs) {
 			flecheRenderer.enabled = true;
 		}
-		this.gameObject.renderer.enabled = false;
+		this.gameObject.renderer.enabled = true;
 		barrelTransform.renderer.material.color = Color.white;
 	
 	}

@@ -171,9 +171,10 @@ public class CharacterManager : BackBone
         }
         else 
         {
-			// Destroy only takes effect after this frame, so the rest of Awake still runs on the
-			// copy being removed.
+			// Destroy only takes effect after this frame, so the copy leaves Awake here before it
+			// subscribes to anything.
 			Destroy(gameObject);
+			return;
         }
         
         // Setup
@@ -654,8 +655,12 @@ public class CharacterManager : BackBone
 					HintManager.SetActiveHint(HintManager.Texts.NONE);
  			}
 			// The queued object is handed over by replaying its trigger entry once the current one
-			// is cleared.
-			if(nextCIa != null)
+			// is cleared; leaving the queued one first only drops it from the queue.
+			if(other.gameObject == nextCIa)
+			{
+				nextCIa = null;
+			}
+			else if(nextCIa != null)
 			{
 				GameObject go = nextCIa;
 				cleanCIa();
@@ -948,6 +953,8 @@ public class CharacterManager : BackBone
  	
  	void hideArrow(TouchData td)
  	{
+		// A fired or cancelled sling ends the slinging that PrepareSling began.
+		m_isSlinging = false;
 		Hashtable h = new Hashtable();
 		h.Add("oncomplete", "hideArrowEffective");
 		h.Add("oncompletetarget", gameObject);
@@ -1023,11 +1030,13 @@ public class CharacterManager : BackBone
     void KeepCloseToWall(int layerMask) {
 		Ray ray = new Ray(transform.position, transform.forward);
 		RaycastHit hit;
-		// When the ray finds no wall on layers 8 or 16, the previous hit is reused; if there has
-		// never been a hit, hit.transform stays null and alignment is skipped.
+		// When the ray finds no wall on layers 8 or 16, the previous hit is reused for the facing,
+		// at the ideal distance so that its old gap moves nothing; if there has never been a hit,
+		// hit.transform stays null and alignment is skipped.
 		if (!Physics.Raycast(ray, out hit, Mathf.Infinity, layerMask))
 		{
 			hit = l_lastHit;
+			hit.distance = idealDistToWall;
 		}
 		
 		if (hit.transform != null)

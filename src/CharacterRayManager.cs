@@ -49,12 +49,13 @@ public class CharacterRayManager : BackBone
 	}
 	protected override void Play()
 	{
-		// Play and Resume start another coroutine without checking whether one already runs, so
-		// two loops can poll at once.
+		// Play and Resume stop any loop still running before starting one, so only one loop polls.
+		StopAllCoroutines();
 		StartCoroutine(InteractionRayCast());
 	}
 	protected override void Resume()
 	{
+		StopAllCoroutines();
 		StartCoroutine(InteractionRayCast());
 	}
 	protected override void Menu()

@@ -54,7 +54,7 @@ public class CharacterTyro : BackBone
 
 		GFX = m_TyroGO.transform.parent.Find("GFX");
 		// The visual's start position is kept so it can be returned there on release.
-		initPos = m_TyroGO.transform.position;
+		initPos = GFX.position;
 
 		// Speeds the animation up five times while riding; releaseTyro divides by 5 to restore it.
 		GFX.animation["Take 001"].speed *= 5f;

@@ -159,6 +159,7 @@ public class Level1Tests : HostTest {
         Play("wait 0.3");
         Assert.Equal(CharacterManager.STATE.canon, Character.state);
         Assert.True(Character.rigidbody.isKinematic);
+        Assert.False(Character.renderer.enabled);
         Assert.Equal(Color.blue, barrel.renderer.material.color);
         Vector3 up = barrel.up;
         Play("wait 0.2");
@@ -167,6 +168,7 @@ public class Level1Tests : HostTest {
         Assert.Equal(15f, Character.rigidbody.velocity.magnitude, 0);
         Assert.True(Character.rigidbody.velocity.y > 10f);
         Assert.Equal(Color.white, barrel.renderer.material.color);
+        Assert.True(Character.renderer.enabled); // shown again when fired
         Play("wait 0.3");
         Assert.Equal(CharacterManager.STATE.air, Character.state);
     }

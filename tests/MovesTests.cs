@@ -119,6 +119,57 @@ public class MovesTests : HostTest {
     }
 
     [Fact]
+    public void ADeathWhileSwingingLeavesNoGrabbedAnchor() {
+        Play("swipe 500 400 530 295 0.1", "wait 0.9");
+        Assert.Equal(CharacterManager.STATE.anchor, C.state);
+        Play("key K", "wait 1.5");
+        Assert.Null(C.GetComponent<CharacterAnchor>().grabGO);
+        Assert.False(C.rigidbody.isKinematic);
+    }
+
+    [Fact]
+    public void AReverseOnTheGroundHoldsWhileTheAnimatorIsInTheGroundedSling() {
+        Animator animator = C.GetComponent<CharacterAnimator>().m_Animator;
+        animator.Play("Grounded.SlingGrounded"); // as the character's state machine does when a sling starts
+        Play("swipe 500 300 400 300 0.1"); // aimed behind the character's facing
+        Assert.True(animator.GetBool(Animator.StringToHash("Reverse")));
+        animator.Play("Grounded.Idle");
+        Play("wait 0.1");
+        Assert.False(animator.GetBool(Animator.StringToHash("Reverse")));
+    }
+
+    [Fact]
+    public void TheZonesArePolledOnceAFrameAfterPlayAndAfterAPauseAndResumeInOneFrame() {
+        int stays = 0, frame = Time.frameCount;
+        CharacterRayManager.StayInteractionZone += li => stays++;
+        Play("wait 0.5");
+        Assert.Equal(Time.frameCount - frame, stays);
+        stays = 0; frame = Time.frameCount;
+        GameManager.manager.Pause();
+        GameManager.manager.Pause();
+        Play("wait 0.5");
+        Assert.Equal(Time.frameCount - frame, stays);
+    }
+
+    [Fact]
+    public void LeavingTheQueuedInteractiveObjectFirstKeepsTheOneStillTouched() {
+        GameObject a = Scenes.Zone("A", new Vector3(0f, 20f, 0f), new Vector3(4f, 4f, 4f)), b = Scenes.Zone("B", new Vector3(2f, 20f, 0f), new Vector3(4f, 4f, 4f));
+        foreach (GameObject z in new[] { a, b }) { z.layer = 9; z.tag = "interactiveObject"; }
+        C.rigidbody.isKinematic = true;
+        foreach (float x in new[] { -1f, 1f, -1f }) { C.transform.position = new Vector3(x, 20f, 0f); Play("wait 0.1"); }
+        Assert.Equal(a, C.CIa);
+        Assert.Null(C.nextCIa);
+    }
+
+    [Fact]
+    public void ASecondCopyOfTheCharacterGoesWithoutLeavingItsHandlers() {
+        Object.Instantiate(Resources.Load("Character"));
+        Play("wait 0.1", "key K", "wait 1.5");
+        Assert.Equal(0, Engine.errorCount);
+        Assert.Single(Object.FindObjectsOfType<CharacterManager>());
+    }
+
+    [Fact]
     public void TheCameraFollowsZoomsOutInCameraPointsAndTeleportsToTheCheckpointOnDeath() {
         Transform cam = Camera.main.transform;
         Play("wait 1");
