@@ -134,7 +134,8 @@ public class CameraManager : BackBone {
 		if(!GameManager.manager.m_VideoBuild){
 			StartCoroutine ("UpdateCamera");
 		} else {
-			StartCoroutine ("VideoCamera", curvyCams[0]);
+			// Carries on with the path the walker is on, not the first one.
+			StartCoroutine ("VideoCamera", baryCameraGO.GetComponent<SplineWalker>().Spline.GetComponent<CurvyCamera>());
 		}
 	}
 
@@ -367,13 +368,12 @@ public class CameraManager : BackBone {
 
 					ponderedLookAtPoint += lookAtPt * k;
 				}
-				
-				// These divisions sit inside the loop and run once per point, active or not, so
-				// each one divides the running sum again.
-				ponderedLookAtPoint.x = ponderedLookAtPoint.x/posCoefNormalization.x;							
-				ponderedLookAtPoint.y = ponderedLookAtPoint.y/posCoefNormalization.y;
-				ponderedLookAtPoint.z = ponderedLookAtPoint.z/posCoefNormalization.z;
 			}
+
+			// Divided once, after the loop, like the centre, so the look-at point is a weighted mean.
+			ponderedLookAtPoint.x = ponderedLookAtPoint.x/posCoefNormalization.x;							
+			ponderedLookAtPoint.y = ponderedLookAtPoint.y/posCoefNormalization.y;
+			ponderedLookAtPoint.z = ponderedLookAtPoint.z/posCoefNormalization.z;
 
 			lookAtVelocity = changeVelocity(lookAtVelocity, ponderedLookAtPoint, baryLookAtGO.transform.localPosition);
 			baryLookAtGO.transform.position += lookAtVelocity * Time.deltaTime;
@@ -450,11 +450,14 @@ public class CameraManager : BackBone {
 
 	private IEnumerator VideoCamera(CurvyCamera curSpline){
 		SplineWalker sw = baryCameraGO.transform.GetComponent<SplineWalker>();
-		sw.Spline = curSpline.transform.GetComponent<CurvySpline>();
-		sw.Speed = curSpline.speed;
-		sw.SetOrientation = false;
-		sw.StartCoroutine ("Init");
-		baryCameraGO.transform.rotation = Quaternion.Euler(curSpline.angleStart);
+		// A resumed path keeps the walker where it was; only a new path starts it from its beginning.
+		if(sw.Spline != curSpline.transform.GetComponent<CurvySpline>()){
+			sw.Spline = curSpline.transform.GetComponent<CurvySpline>();
+			sw.Speed = curSpline.speed;
+			sw.SetOrientation = false;
+			sw.StartCoroutine ("Init");
+			baryCameraGO.transform.rotation = Quaternion.Euler(curSpline.angleStart);
+		}
 
 		// distMax is measured at start, so dist begins at 1 before the loop overwrites it.
 		float distMax = Vector3.Distance(baryCameraGO.transform.position, sw.Spline.Interpolate(1));
@@ -473,9 +476,9 @@ public class CameraManager : BackBone {
 		
 		while(sw.isWalking){
 			Debug.LogError(x + " / " + y + " / " + z);
-			// The remaining distance to the path end is turned into a spline parameter to blend
-			// the angles from angleStart to angleEnd.
-			dist = sw.Spline.DistanceToTF(Vector3.Distance(baryCameraGO.transform.position, sw.Spline.Interpolate(1)));
+			// The remaining distance to the path end is turned into a spline parameter, and its
+			// complement blends the angles from angleStart to angleEnd.
+			dist = 1 - sw.Spline.DistanceToTF(Vector3.Distance(baryCameraGO.transform.position, sw.Spline.Interpolate(1)));
 			
 			x = Mathf.Lerp(bx, curSpline.angleEnd.x, dist);
 			y = Mathf.Lerp(by, curSpline.angleEnd.y, dist);

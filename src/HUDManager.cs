@@ -201,7 +201,7 @@ public class HUDManager : BackBone {
 		float min = Mathf.Floor(timeInSec / 60);
 		string minString = ((min >= 10) ? string.Empty+min : "0" + min);
 		
-		float sec = timeInSec - min * 60;
+		float sec = Mathf.Floor(timeInSec - min * 60);
 		string secString = ((sec >= 10) ? string.Empty+sec : "0" + sec);
 		
 		return minString + " : " + secString;

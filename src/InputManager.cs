@@ -279,9 +279,9 @@ public class InputManager : BackBone
 					}
 
 
-					// Drag and swipe end events require the release to still be beyond the drag
-					// distance.
-					if(distance > dragDistanceDelta && dragEntered)
+					// A drag or swipe ends on release, even where the finger came back within the
+					// drag distance.
+					if(dragEntered)
 					{
 						if(TouchEvent_DragEnd != null)
 						{
@@ -297,7 +297,7 @@ public class InputManager : BackBone
 						}
 					}
 
-					if(distance > dragDistanceDelta && swypeEntered)
+					if(swypeEntered)
 					{
 						if(TouchEvent_SwypeEnd != null)
 						{

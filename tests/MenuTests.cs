@@ -111,6 +111,8 @@ public class MenuTests : HostTest {
         Assert.True(Saw("Timer/Label: 00 : 02"));
         Assert.Equal("00 : 59", HUDManager.manager.formatTimer(59f));
         Assert.Equal("02 : 05", HUDManager.manager.formatTimer(125f));
+        Assert.Equal("02 : 05", HUDManager.manager.formatTimer(125.37f)); // whole seconds
+        Assert.Equal("00 : 09", HUDManager.manager.formatTimer(9.7f));
         Assert.Equal("-- : --", HUDManager.manager.formatTimer(float.PositiveInfinity));
     }
 }

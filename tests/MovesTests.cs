@@ -143,6 +143,42 @@ public class MovesTests : HostTest {
         Assert.Equal(Vector3.zero, Physics.gravity);
         Assert.InRange(Vector3.Dot(c.transform.position - at, c.transform.right), 0.08f, 0.12f);
     }
+
+    /// <summary>Presses at a screen point, moves to each further point for two frames, and releases.</summary>
+    void Press(float still, params Vector3[] points) {
+        Input.mousePosition = points[0];
+        Input.SetMouseButton(0, true);
+        host.Wait(still + Host.FrameTime);
+        foreach (Vector3 p in points.Skip(1)) { Input.mousePosition = p; host.Frames(2); }
+        Input.SetMouseButton(0, false);
+        host.Frames(1);
+    }
+
+    [Fact]
+    public void ASwipeOrDragThatComesBackNearItsStartStillEnds() {
+        List<string> seen = Events();
+        Vector3 start = new Vector3(600f, 300f, 0f), away = new Vector3(500f, 300f, 0f), back = new Vector3(602f, 300f, 0f);
+        Press(0f, start, away, back);
+        Assert.Contains("SwypeEnd", seen);
+        seen.Clear();
+        Press(0.3f, start, away, back);
+        Assert.Contains("DragEnd", seen);
+    }
+
+    [Fact]
+    public void AZoneAddedWhileAPressInAnIgnoreZoneIsHeldLeavesTheInputRunning() {
+        List<string> seen = Events();
+        Rect zone = new Rect(0f, 0f, 1f, 1f);
+        Input.mousePosition = new Vector3(50f, 700f, 0f); // in GameManager's zone
+        Input.SetMouseButton(0, true);
+        host.Frames(1);
+        InputManager.RegisterIgnoreZone(zone);
+        host.Frames(2);
+        InputManager.UnregisterIgnoreZone(zone);
+        Input.SetMouseButton(0, false);
+        Play("wait 0.1", "tap 512 300");
+        Assert.Contains("SingleTouch", seen);
+    }
 }
 
 public class VideoCameraTests : HostTest {
@@ -160,5 +196,30 @@ public class VideoCameraTests : HostTest {
         Play("wait 2");
         Assert.Equal(new Vector3(12f, 4f, -17f), cam.position);
         Assert.False(CharacterManager.manager.gameObject.activeSelf);
+    }
+
+    void StartVideo(string seconds) {
+        host = new Host(data, true).Boot();
+        Play("click Play", "wait 0.5", "click Tutoriel", "wait 0.5", "click CliclToStart", "wait " + seconds);
+    }
+
+    [Fact]
+    public void EachCurveTurnsTheCameraFromItsStartAngleToItsEndAngle() {
+        StartVideo("0.1");
+        CurvyCamera curve = GameObject.Find("Curve0").GetComponent<CurvyCamera>();
+        float Off(Vector3 angle) { return Vector3.Angle(Quaternion.Euler(angle) * Vector3.forward, Camera.main.transform.forward); }
+        Assert.True(Off(curve.angleStart) < 2f);
+        Play("wait 1.7");
+        Assert.True(Off(curve.angleEnd) < 2f);
+    }
+
+    [Fact]
+    public void PauseAndResumeCarryOnAlongTheCurrentCurve() {
+        StartVideo("3");
+        Transform cam = Camera.main.transform;
+        Vector3 at = cam.position;
+        Play("key P", "wait 0.5", "key P");
+        Assert.Equal("Curve1", cam.GetComponent<SplineWalker>().Spline.name);
+        Assert.True(Vector3.Distance(at, cam.position) < 0.3f);
     }
 }
