@@ -94,10 +94,16 @@ public class Node
         List<Node> toDelete = new List<Node>();
         foreach (Node item in s_nodes.Values)
         {
-            // The dictionary key is the node's position via the implicit conversion, so later
-            // nodes at the same exact position are skipped.
-            if (cleaner.ContainsKey(item))
+            // The dictionary key is the node's position via the implicit conversion, so a later
+            // node at the same exact position adds its adjacents to that entry, and a node already
+            // merged as a near duplicate is skipped; both go with the old nodes.
+            if (cleaner.ContainsKey(item) || toDelete.Contains(item))
             {
+                if (cleaner.ContainsKey(item))
+                    foreach (ulong item2 in item.m_adjacents)
+                        if (!cleaner[item].Contains(Get(item2)))
+                            cleaner[item].Add(Get(item2));
+                toDelete.Add(item);
                 continue;
             }
             else

@@ -151,6 +151,56 @@ public class Level2Tests : HostTest {
     }
 
     [Fact]
+    public void TheChaserEnteredAgainKeepsToOneSearchAtATimeAndStopsOnReachingTheCharacter() {
+        Level();
+        PathFinder finder = Find<PathFinder>();
+        int searches = 0;
+        finder.ComputeFinished += route => searches++;
+        for (int i = 0; i < 3; i++) {
+            Put(44f, 11f); // in its trigger and out again
+            Play("wait 0.1");
+            Put(40f, 11f);
+            Play("wait 0.1");
+        }
+        Put(44f, 11f);
+        Play("wait 10");
+        Assert.True(Vector3.Distance(finder.transform.position, C.transform.position) < finder.GetComponent<PathFollower>().m_goalEpsilon);
+        Vector3 reached = finder.transform.position;
+        int found = searches;
+        Play("wait 1");
+        Assert.Equal(reached, finder.transform.position);
+        Assert.Equal(found, searches);
+        Put(40f, 11f); // out and in again: it searches again
+        Play("wait 0.1");
+        Put(44f, 11f);
+        Play("wait 1");
+        Assert.True(searches > found);
+    }
+
+    [Fact]
+    public void TheChaserStopsWhenTheCharacterDropsOutOfTheTracksReach() {
+        Level();
+        PathFinder finder = Find<PathFinder>();
+        Put(44f, 11f);
+        Play("wait 1");
+        Put(20f, 1f); // down the cliff, over 10 from every node
+        Play("wait 1");
+        Vector3 stopped = finder.transform.position;
+        Play("wait 1");
+        Assert.Equal(stopped, finder.transform.position);
+    }
+
+    [Fact]
+    public void TheChaserBesideTheCharacterEndsItsSearchOnItsOwnNode() {
+        Level();
+        PathFinder finder = Find<PathFinder>();
+        finder.transform.position = new Vector3(44f, 10f, -0.5f);
+        Put(44f, 11f);
+        Play("wait 0.5");
+        Assert.Equal(finder.m_bestPath.m_endIdx, Assert.Single(finder.m_bestPath.m_route));
+    }
+
+    [Fact]
     public void ThePathSearchFindsTheShortestRouteOnASmallMesh() {
         GameObject mesh = new GameObject("Mesh");
         mesh.AddComponent<MeshCollider>().sharedMesh = Scenes.Grid(3, 2, 3f, 0f);
@@ -164,6 +214,23 @@ public class Level2Tests : HostTest {
         }
         Assert.Equal("1,3", Route(1, 3));         // a neighbour
         Assert.Equal("3,4,6,7", Route(3, 7));     // across the middle, not along the nearest steps
+    }
+
+    [Fact]
+    public void TheMeshKeepsOneNodeWhereTwoTrianglesMeetWhenTurnedOrDoubleSided() {
+        int Nodes(Mesh m) {
+            GameObject mesh = new GameObject("Mesh");
+            mesh.transform.rotation = Quaternion.Euler(0f, 17f, 0f); // points off by rounding
+            mesh.AddComponent<MeshCollider>().sharedMesh = m;
+            PathFinder finder = mesh.AddComponent<PathFinder>();
+            finder.m_go = mesh;
+            finder.ComputeMesh();
+            return finder.m_points.Count;
+        }
+        Assert.Equal(13, Nodes(Scenes.Grid(3, 2, 1f, 0f)));
+        Mesh quad = Scenes.Grid(1, 1, 1f, 0f);
+        quad.triangles = new[] { 0, 1, 2, 0, 2, 1, 2, 1, 3, 2, 3, 1 }; // each face and its back
+        Assert.Equal(3, Nodes(quad));
     }
 
     [Fact]
