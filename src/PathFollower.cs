@@ -43,6 +43,10 @@ public class PathFollower : MonoBehaviour
 		m_pf.ComputeFinishedNoPath += SetupNoPath;
 		m_trigger.OnEnter += TriggerEnter;
 	}
+	private void OnDestroy()
+	{
+		m_trigger.OnEnter -= TriggerEnter;
+	}
 	private void Start()
 	{
 		m_pf.ComputeMesh();
@@ -72,6 +76,12 @@ public class PathFollower : MonoBehaviour
 	
 	private void OnStartFollow()
 	{
+		// A target farther than 10 units from every node is out of the track's reach: the chase ends.
+		if (Node.CloseTo(m_target.transform.position) == null)
+		{
+			m_state = State.IDLE;
+			return;
+		}
 		ulong startIndex = Node.CloseTo(this.transform.position).m_id;
 		ulong endIndex = Node.CloseTo(m_target.transform.position).m_id;
 
@@ -84,6 +94,8 @@ public class PathFollower : MonoBehaviour
 	private void OnTargetReached()
 	{
 		m_state = State.IDLE;
+		// The search still running would set following again when it ends.
+		m_pf.StopAllCoroutines();
 	}
 	
 	
@@ -108,8 +120,10 @@ public class PathFollower : MonoBehaviour
 	}
 	private void TriggerEnter(Collider other)
 	{
-		if (other.gameObject == m_target)
+		// Only an idle follower starts searching: a chase already runs its own searches.
+		if (other.gameObject == m_target && m_state == State.IDLE)
 		{
+			m_state = State.COMPUTING;
 			OnStartFollow();
 		}
 	}
