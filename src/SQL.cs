@@ -58,10 +58,10 @@ public class SQL : MonoBehaviour {
    }
    void OnApplicationPause( bool pause ) {
       if ( pause ) {
-         SaveDatabaseToFile(); 
+         SaveDatabaseToFileEffective(); 
       } else {
-         // Restarting the window on resume means a save in the first 0.5 s after resume is
-         // skipped.
+         // Restarting the window on resume means a SaveDatabaseToFile call in the first 0.5 s
+         // after resume is skipped.
          timeLatestDBSave = Time.realtimeSinceStartup;
 
       }
@@ -157,5 +157,6 @@ public class SQL : MonoBehaviour {
          s += qr.GetString( "name" ) + "\n";
       }
       qr.Release();
+      Debug.Log(s);
    }
 }

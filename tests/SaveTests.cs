@@ -37,6 +37,20 @@ public class SaveTests : HostTest {
     }
 
     [Fact]
+    public void GoingToTheBackgroundRightAfterComingBackStillSaves() {
+        StartLevel("Tutoriel");
+        CharacterManager.manager.transform.position = GameObject.FindWithTag("Collectibles").transform.position;
+        Play("wait 1.5");
+        host.Quit();
+        Engine.Message(SQL.manager.gameObject, "OnApplicationPause", false); // back in the game
+        Play("key E");
+        host.Quit();
+
+        host = new Host(data).Boot();
+        Assert.Equal(1, PM.currentPlayerCollectiblesGotten);
+    }
+
+    [Fact]
     public void ANewlyReachedLevelCountsItsScoreFromZero() {
         StartLevel("Tutoriel");
         TakeFirstCollectibleAndEnd();
