@@ -131,10 +131,13 @@ public class CameraManager : BackBone {
 	}
 	protected override void Resume(){
 		base.Resume();
+		// A cutscene leaves the camera's loop running, so it is stopped before one starts again.
 		if(!GameManager.manager.m_VideoBuild){
+			StopCoroutine ("UpdateCamera");
 			StartCoroutine ("UpdateCamera");
 		} else {
 			// Carries on with the path the walker is on, not the first one.
+			StopCoroutine ("VideoCamera");
 			StartCoroutine ("VideoCamera", baryCameraGO.GetComponent<SplineWalker>().Spline.GetComponent<CurvyCamera>());
 		}
 	}

@@ -105,6 +105,23 @@ public class MenuTests : HostTest {
     }
 
     [Fact]
+    public void AfterACutsceneTheCameraFollowsAtItsOwnPace() {
+        StartLevel("Tutoriel");
+        Transform cam = Camera.main.transform;
+        float Step() {
+            float x = cam.position.x;
+            CharacterManager.manager.transform.position += Vector3.right * 3f;
+            Play("wait 0.1");
+            float moved = cam.position.x - x;
+            Play("wait 3");
+            return moved;
+        }
+        float before = Step();
+        Play("key C", "key C");
+        Assert.InRange(Step(), before * 0.8f, before * 1.2f);
+    }
+
+    [Fact]
     public void TheHudTimerCountsPlayTimeEveryHalfSecond() {
         StartLevel("Tutoriel");
         Play("wait 2.5");
