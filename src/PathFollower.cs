@@ -77,13 +77,14 @@ public class PathFollower : MonoBehaviour
 	private void OnStartFollow()
 	{
 		// A target farther than 10 units from every node is out of the track's reach: the chase ends.
-		if (Node.CloseTo(m_target.transform.position) == null)
+		Node endNode = Node.CloseTo(m_target.transform.position);
+		if (endNode == null)
 		{
 			m_state = State.IDLE;
 			return;
 		}
 		ulong startIndex = Node.CloseTo(this.transform.position).m_id;
-		ulong endIndex = Node.CloseTo(m_target.transform.position).m_id;
+		ulong endIndex = endNode.m_id;
 
 
 		// The goal radius for recomputation becomes the gap between the player and its nearest
